@@ -1,0 +1,36 @@
+#define DEBUG
+using System;
+using System.Diagnostics;
+using Il2CppInterop.Runtime;
+using Rust;
+using SR.Constants.Ids;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace JalleLin;
+
+internal static partial class Glass
+{
+    /// <summary>
+    /// Returns one material per source slot, same order and length, so the result can replace the
+    /// renderer's array slot for slot. Null input gives an empty array, never null.
+    /// </summary>
+    private static Material[] PrepareViewMaterials(Material[] sourceMaterials, Material glass, Material opaqueTemplate)
+    {
+        System.Diagnostics.Debug.Assert(true);
+        Material[] array;
+        if (sourceMaterials == null)
+        {
+            array = Array.Empty<Material>();
+        }
+        else
+        {
+            array = new Material[sourceMaterials.Length];
+            for (int i = 0; i < sourceMaterials.Length; i++)
+            {
+                array[i] = SelectViewMaterial(sourceMaterials[i], glass, opaqueTemplate);
+            }
+        }
+        return array;
+    }
+}

@@ -1,0 +1,52 @@
+using BepInEx.Logging;
+using BepInEx.Unity.IL2CPP.Utils.Collections;
+using HarmonyLib;
+using Rust;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using static UnityEngine.Animator;
+
+namespace JalleLin
+{
+    internal static class Glass
+    {
+        /// <summary>
+        /// Returns null when animator is null; otherwise returns the handler on the animator's own
+        /// GameObject, reusing an existing one so repeated calls never stack duplicates.
+        /// </summary>
+        private static AnimationEvents AttachAnimationEvents(Animator animator, HeldEntity target, AnimationEvents source)
+        {
+            AnimationEvents animationEvents;
+            if (animator == null)
+            {
+                animationEvents = null;
+            }
+            else
+            {
+                animationEvents = ((Component)animator).GetComponent<AnimationEvents>();
+                bool flag = animationEvents == null;
+                if (flag)
+                {
+                    animationEvents = ((Component)animator).gameObject.AddComponent<AnimationEvents>();
+                }
+                // Root and target are rebound on every call, even for a reused handler, so it
+                // follows the latest item.
+                animationEvents.rootObject = ((Component)animator).transform;
+                animationEvents.targetEntity = target;
+                // Without a source, a newly added handler keeps component defaults for its folders
+                // and clip weights.
+                bool flag2 = source != null;
+                if (flag2)
+                {
+                    animationEvents.localFolder = source.localFolder;
+                    animationEvents.customLocalFolder = source.customLocalFolder;
+                    animationEvents.effectFolder = source.effectFolder;
+                    animationEvents.enforceClipWeights = source.enforceClipWeights;
+                }
+            }
+            return animationEvents;
+        }
+    }
+
+}

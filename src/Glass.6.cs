@@ -1,0 +1,52 @@
+using UnityEngine;
+
+namespace JalleLin
+{
+    internal static partial class Glass
+    {
+        private static Material MakeGlassMaterial(Material source, string name, GlassVariant variant)
+        {
+            // Work on a copy so that changing the glass material leaves the source material as it
+            // was.
+            Material material = new Material(source);
+            material.name = "VeilGlass_" + name;
+            material.hideFlags = HideFlags.None;
+            // Register the copy with its variant before logging it.
+            GlassColor.Track(material, variant, null);
+            Plugin.Note("Glass material configured: " + name + " shader=" + material.shader.name + " alpha=" + material.GetColor("_Color").a.ToString());
+            return material;
+        }
+
+        private static Color VariantTint(GlassVariant variant)
+        {
+            // Neutral fallback tint. Every tint here has alpha 1, so the colour choice never
+            // changes transparency.
+            Color result = new Color(0.82f, 0.82f, 0.78f, 1f);
+            // Suffix is lowercased so matching ignores case, for example "_Blue" and "_BLUE" both
+            // take the blue branch. Any suffix not listed keeps the neutral tint set above.
+            string text = variant.Suffix.ToLowerInvariant();
+            if (text == "_blue")
+            {
+                result = new Color(0.06f, 0.34f, 0.92f, 1f);
+            }
+            else if (text == "_green")
+            {
+                result = new Color(0.08f, 0.72f, 0.3f, 1f);
+            }
+            else if (text == "_pink")
+            {
+                result = new Color(0.72f, 0.08f, 0.58f, 1f);
+            }
+            else if (text == "_red")
+            {
+                result = new Color(0.78f, MuzzleForwardOffset, 0.035f, 1f);
+            }
+            return result;
+        }
+
+        internal static Color DefaultGlassTint(GlassVariant variant)
+        {
+            return VariantTint(variant);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// The constructor discards its name argument, so the attribute only marks handlers.
+/// </summary>
+internal class TorleDorAtrribute: Attribute
+{
+	public TorleDorAtrribute(string name) { }
+}
