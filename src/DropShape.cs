@@ -1,5 +1,4 @@
 using System;
-using BepInEx.Unity.IL2CPP.Utils;
 using UnityEngine;
 
 namespace JalleLin;

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using HarmonyLib;
 
 namespace JalleLin;
@@ -139,5 +141,21 @@ internal static partial class GestureHooks
 	private static void Reset(PieMenu __instance)
 	{
 		Close(__instance);
+	}
+
+	/// <summary>
+	/// Runs one hook's work so that no exception reaches the game; each hook's failure is reported
+	/// once.
+	/// </summary>
+	private static void Run(Action action, [CallerMemberName] string hook = "")
+	{
+		try
+		{
+			action();
+		}
+		catch (Exception error)
+		{
+			if (errors.Add(hook)) Plugin.Failure("Gesture " + hook, error);
+		}
 	}
 }

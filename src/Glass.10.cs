@@ -1,11 +1,7 @@
 #define DEBUG
 using System;
 using System.Diagnostics;
-using Il2CppInterop.Runtime;
-using Rust;
-using SR.Constants.Ids;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 namespace JalleLin;
 

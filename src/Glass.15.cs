@@ -1,4 +1,3 @@
-using Facepunch;
 using UnityEngine;
 
 namespace JalleLin;

@@ -1,6 +1,4 @@
 using System;
-using BepInEx.Unity.IL2CPP.Utils;
-using Rust;
 using UnityEngine;
 using Debug = System.Diagnostics.Debug;
 

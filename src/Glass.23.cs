@@ -1,15 +1,12 @@
 using BepInEx.Logging;
-using BepInEx.Unity.IL2CPP.Utils.Collections;
 using HarmonyLib;
-using Rust;
-using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using static UnityEngine.Animator;
 
 namespace JalleLin
 {
-    internal static class Glass
+    internal static partial class Glass
     {
         /// <summary>
         /// Returns null when animator is null; otherwise returns the handler on the animator's own

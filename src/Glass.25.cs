@@ -5,17 +5,6 @@ namespace JalleLin;
 
 internal static partial class Glass
 {
-    internal const string MarkerName = "VeilGlassAkAttach";
-
-    private static readonly Dictionary<string, Material> WorldMaterials = new()
-    {
-        ["m4"] = Material.R, ["mp5"] = Material.G, ["pistol_eoka"] = Material.B,
-        ["pistol_revolver"] = Material.Y, ["pistol_semiauto"] = Material.O, ["smg_thompson"] = Material.X,
-    };
-
-    private static AssetBundle _bundle;
-    private static GameObject _worldStaticPrefab;
-
     /// <summary>
     /// Swaps the held weapon's model for the glass rig, reusing an existing mount if the marker is
     /// already present, so repeated calls do not stack copies.

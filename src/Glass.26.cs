@@ -1,13 +1,10 @@
 using BepInEx.Unity.IL2CPP;
 using HarmonyLib;
-using Il2CppSystem.Reflection;
-using Rust;
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
-using UnityEngine.Rendering;
-using UnityEngine.UI;
 using Mathf = UnityEngine.Mathf;
 using Scene = UnityEngine.SceneManagement.Scene;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
@@ -54,5 +51,48 @@ internal static partial class Glass
         /// </summary>
         internal readonly ObjectPublicUI1SiBoIt1StBaItSiUnique Item;
         internal Transform Mounted;
+
+        internal DroppedItemState(WorldItem world, ObjectPublicUI1SiBoIt1StBaItSiUnique item)
+        {
+            World = world;
+            Item = item;
+        }
+    }
+
+    /// <summary>
+    /// What a first-person swap changed on one view model, kept so that RestoreViewSwap can put it back.
+    /// </summary>
+    private sealed class ViewSwapState
+    {
+        internal readonly List<SavedRenderer> Renderers = new();
+        internal readonly List<GameObject> CreatedObjects = new();
+        internal HeldEntity Held;
+        internal BaseViewModel View;
+        internal BaseProjectile Projectile;
+        internal GlassVariant Variant;
+        internal Aim Aim;
+        internal Animator Animator;
+        internal RuntimeAnimatorController Controller;
+        internal Vector3 AnimatorLocalPosition;
+        internal Transform Muzzle;
+        internal Vector3 MuzzleLocalPosition;
+        internal Transform ScopeMount;
+        internal Vector3 ScopePosition;
+        internal MeshFilter AmmoMeshFilter;
+        internal Renderer AmmoRenderer;
+        internal Renderer MagazineRenderer;
+        internal GameObject FeedSource;
+        internal int LastAmmo = -1;
+    }
+
+    /// <summary>One native skinned renderer as it was before the swap.</summary>
+    private sealed class SavedRenderer
+    {
+        internal SkinnedMeshRenderer Renderer;
+        internal Mesh Mesh;
+        internal Transform[] Bones;
+        internal Transform RootBone;
+        internal Material[] Materials;
+        internal bool Enabled;
     }
 }

@@ -1,6 +1,4 @@
-using Facepunch;
 using UnityEngine;
-using UnityEngine.UI;
 using System.Diagnostics;
 
 namespace JalleLin;

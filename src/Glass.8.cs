@@ -47,7 +47,7 @@ internal static partial class Glass
             return;
         }
 
-        bp.NeedsSteamItem = parent._itemid > 0;
+        bp.NeedsSteamItem = parent.itemid > 0;
         // Each flag is copied from a different flag on the parent's blueprint, and is false when
         // the parent has no blueprint.
         bp.defaultBlueprint =

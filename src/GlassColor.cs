@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace JalleLin;
 
-internal static class GlassColor
+internal static partial class GlassColor
 {
     private const string NativeShader = "Rust/Standard (Specular setup)";
     private static readonly string[] Keys =

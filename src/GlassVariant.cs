@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace JalleLin
 {
     /// <summary>
@@ -5,15 +7,31 @@ namespace JalleLin
     /// </summary>
     internal sealed class GlassVariant
     {
-        internal readonly string Shortname;
+        internal string Shortname { get; init; }
 
-        internal readonly int ItemId;
+        internal int ItemId { get; init; }
 
-        internal readonly string DisplayName;
+        internal string DisplayName { get; init; }
 
-        internal readonly string Suffix;
+        internal string Suffix { get; init; } = string.Empty;
 
-        internal readonly ulong MarkerSkin;
+        internal ulong MarkerSkin { get; init; }
+
+        internal ulong SkinId { get; init; }
+
+        internal string GuideUrl { get; init; }
+
+        internal Color Base { get; init; }
+
+        internal Color Secondary { get; init; }
+
+        internal Color Accent { get; init; }
+
+        internal LimbMode Mode { get; init; }
+
+        internal GlassVariant()
+        {
+        }
 
         internal GlassVariant(string shortname, int itemId, string displayName, string suffix, ulong markerSkin)
         {
@@ -23,5 +41,12 @@ namespace JalleLin
             Suffix = suffix;
             MarkerSkin = markerSkin;
         }
+    }
+
+    /// <summary>How the static glass model's limbs move: not at all, or through its animator.</summary>
+    internal enum LimbMode
+    {
+        Off,
+        Advanced
     }
 }

@@ -2,7 +2,6 @@ namespace JalleLin
 {
 using System;
 using System.Collections.Generic;
-using Facepunch;
 using UnityEngine;
 using Debug = System.Diagnostics.Debug;
 

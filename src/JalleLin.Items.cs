@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace JalleLin
 {
-    internal static class Glass
+    internal static partial class Glass
     {
         private static bool IsUsableRuntimeMaterial(Material material)
         {

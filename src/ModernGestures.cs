@@ -2,12 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BepInEx.Logging;
 using HarmonyLib;
-using Facepunch.Skeleton;
 using UnityEngine;
 
 namespace JalleLin;
 
-internal static class ModernGestures
+internal static partial class ModernGestures
 {
 	internal sealed class Entry
 	{

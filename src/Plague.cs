@@ -1,11 +1,10 @@
 using System;
-using Facepunch;
 using Il2CppInterop.Runtime.InteropTypes.Arrays;
 using UnityEngine;
 
 namespace JalleLin
 {
-    internal static class Plague
+    internal static partial class Plague
     {
         internal const int ItemId = -2026101205;
         internal const string Shortname = "hazmatsuit.plague";

@@ -1,5 +1,3 @@
-using Il2CppSR;
-using Il2CppTMPro;
 using UnityEngine;
 using System.Diagnostics;
 

@@ -6,9 +6,6 @@ using UnityEngine;
 namespace JalleLin;
 
 static partial class Plan {
-    static readonly Dictionary<int, Lease> leases = [];
-    static readonly List<int> expired = [];
-
     internal static void Refresh(BaseViewModel view) {
         // A view that no tracked lease holds is left alone: it is neither redrawn nor returned to
         // its pool.

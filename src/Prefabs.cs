@@ -3,18 +3,11 @@ using HarmonyLib;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using Il2Cppscg;
-using UnityEngine.Rendering.PostProcessing;
 using TMPro;
 using UnityEngine.SceneManagement;
-using UnityEngine.EventSystems;
-using Rust.UI;
 using Console = System.Console;
 using Input = UnityEngine.Input;
-using Rust.Localization;
 using Object = UnityEngine.Object;
-using Rust.UI.Base;
 
 namespace JalleLin
 {
@@ -26,6 +19,42 @@ namespace JalleLin
         private static Il2CppSystem.Collections.Generic.Dictionary<string, UnityEngine.GameObject> prefabs;
         private static Il2CppSystem.Collections.Generic.Dictionary<string, uint> numbers;
         private static Il2CppSystem.Collections.Generic.Dictionary<uint, string> names;
+
+        static Prefabs()
+        {
+            // The game's own registries: the manifest's path/guid maps and objects, the prefab cache
+            // and the string pool.
+            paths = GameManifest.guidToPath;
+            guids = GameManifest.pathToGuid;
+            objects = GameManifest.guidToObject;
+            prefabs = FileSystem.cache;
+            numbers = StringPool.toNumber;
+            names = StringPool.toString;
+        }
+
+        /// <summary>
+        /// Registers a prefab of the plug-in's under a path in every registry of the game's prefab
+        /// lookup, and returns the reference that names it. A path already registered gets its guid
+        /// and number again.
+        /// </summary>
+        internal static GameObjectRef Register(string path, GameObject prefab)
+        {
+            if (!guids.TryGetValue(path, out var guid))
+            {
+                guid = Guid.NewGuid().ToString("N");
+                guids[path] = guid;
+                paths[guid] = path;
+            }
+            objects[guid] = prefab;
+            prefabs[path] = prefab;
+            if (!numbers.TryGetValue(path, out var number))
+            {
+                number = (uint)path.GetHashCode();
+                numbers[path] = number;
+                names[number] = path;
+            }
+            return new GameObjectRef { guid = guid };
+        }
 
         #region Purpose: Clone a prefab
         internal static GameObject Clone(GameObject source)

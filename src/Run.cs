@@ -1,5 +1,4 @@
 using System;
-using JalleLin.Features;
 using UnityEngine;
 
 namespace JalleLin;

@@ -1,5 +1,4 @@
 using HarmonyLib;
-using Rust;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -222,4 +221,20 @@ internal static partial class Weapons
                 Run("Glass reset view", () => Glass.CleanupForHolster(held));
                 Run("Glass reset model", () => Hands.Forget(held));
             }
+
+    /// <summary>
+    /// Runs one hook's work so that no exception reaches the game; each stage's failure is reported
+    /// once.
+    /// </summary>
+    private static void Run(string stage, Action action)
+    {
+        try
+        {
+            action();
+        }
+        catch (Exception error)
+        {
+            if (errors.Add(stage)) Plugin.Failure(stage, error);
+        }
+    }
 }

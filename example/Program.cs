@@ -1,0 +1,37 @@
+// The host's part: starts the stand-in game in a copy of stubs/game, loads the plug-in as BepInEx does,
+// runs frames, then plays each job's game events and prints what the plug-in did.
+using System;
+using System.IO;
+using BepInEx;
+using JalleLin;
+using UnityEngine;
+
+var root = Path.Combine(Path.GetTempPath(), "jallelin-example-" + Guid.NewGuid().ToString("N"));
+var source = Path.Combine(AppContext.BaseDirectory, "game");
+foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+{
+    var target = Path.Combine(root, Path.GetRelativePath(source, file));
+    Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+    File.Copy(file, target);
+}
+Paths.GameRootPath = root;
+Paths.BepInExRootPath = Directory.CreateDirectory(Path.Combine(root, "BepInEx")).FullName;
+
+Game.Start();
+new Plugin().Load();
+Frames(30);
+
+// Job 10, second half: the game caches a plague wearable that has only LOD0 and LOD2.
+var wearable = new GameObject("assets/sr/clothes/plague/wearable.prefab").AddComponent<Wearable>();
+wearable.RenderersLod0 = new Renderer[] { new GameObject("LOD0").AddComponent<MeshRenderer>() };
+wearable.RenderersLod2 = new Renderer[] { new GameObject("LOD2").AddComponent<MeshRenderer>() };
+wearable.CacheComponents();
+Console.WriteLine($"Plague LODs after CacheComponents: {wearable.RenderersLod1[0].name}, {wearable.RenderersLod3[0].name}, {wearable.RenderersLod4[0].name}");
+
+Console.WriteLine("SRItems.log:");
+Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log")));
+
+static void Frames(int count)
+{
+    for (var i = 0; i < count; i++) Engine.Frame();
+}

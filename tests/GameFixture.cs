@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using BepInEx;
+using JalleLin;
+using UnityEngine;
+using Xunit;
+
+namespace JalleLin.Tests;
+
+/// <summary>
+/// Starts the stand-in game from a copy of stubs/game and loads the plug-in once, as BepInEx does;
+/// the plug-in keeps static state, so every test shares this start.
+/// </summary>
+public sealed class GameFixture
+{
+    public GameFixture()
+    {
+        var root = Path.Combine(Path.GetTempPath(), "jallelin-tests-" + Guid.NewGuid().ToString("N"));
+        var source = Path.Combine(AppContext.BaseDirectory, "game");
+        foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        {
+            var target = Path.Combine(root, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+            File.Copy(file, target);
+        }
+        Paths.GameRootPath = root;
+        Paths.BepInExRootPath = Directory.CreateDirectory(Path.Combine(root, "BepInEx")).FullName;
+        Game.Start();
+        new Plugin().Load();
+        Frames(30);
+    }
+
+    /// <summary>The lines of the plug-in's own log so far.</summary>
+    public static string Log => File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log"));
+
+    public static void Frames(int count)
+    {
+        for (var i = 0; i < count; i++) Engine.Frame();
+    }
+}
+
+[CollectionDefinition("game")]
+public sealed class GameCollection : ICollectionFixture<GameFixture>
+{
+}
