@@ -29,4 +29,13 @@ internal static partial class Glass
         }
         return array;
     }
+
+    private static Material SelectViewMaterial(Material source, Material glass, Material opaqueTemplate)
+    {
+        if (source != null && glass != null && source.name.Contains("transp", StringComparison.OrdinalIgnoreCase))
+        {
+            return glass;
+        }
+        return FindRuntimeOpaqueSource(source) ?? opaqueTemplate ?? source;
+    }
 }

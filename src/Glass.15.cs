@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace JalleLin;
@@ -69,6 +70,51 @@ internal static partial class Glass
             SyncBulletFeed(state);
             // Only the first swap tracking this projectile is refreshed.
             return;
+        }
+    }
+
+    /// <summary>
+    /// Samples the feed clip for the ammo count (the last clip for any higher count) on the hidden
+    /// copy of the rig, and gives its feed bones' poses to the swap's bones of the same names.
+    /// </summary>
+    private static void SyncBulletFeed(ViewSwapState state)
+    {
+        if (state.Projectile == null)
+        {
+            return;
+        }
+
+        var ammo = state.Projectile.primaryMagazine.contents;
+        if (state.FeedSource != null && BulletFeedClips.Count > 0)
+        {
+            var source = state.FeedSource.transform;
+            BulletFeedClips[Math.Clamp(ammo, 0, BulletFeedClips.Count - 1)].SampleAnimation(state.FeedSource, 0f);
+            foreach (var bone in source.GetComponentsInChildren<Transform>(true))
+            {
+                var target = IsBulletFeedBone(BonePath(bone, source)) ? FindDeep(state.View.transform, bone.name) : null;
+                if (target == null)
+                {
+                    continue;
+                }
+
+                target.localPosition = bone.localPosition;
+                target.localRotation = bone.localRotation;
+                target.localScale = bone.localScale;
+            }
+        }
+
+        SetAmmoVisible(state, ammo > 0);
+        state.LastAmmo = ammo;
+    }
+
+    internal static void RefreshBulletFeeds()
+    {
+        foreach (var state in ViewSwaps.Values)
+        {
+            if (state.Projectile != null && state.Projectile.primaryMagazine.contents != state.LastAmmo)
+            {
+                SyncBulletFeed(state);
+            }
         }
     }
 }

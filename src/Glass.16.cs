@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 namespace JalleLin;
@@ -84,5 +85,14 @@ internal static partial class Glass
 
         // Cleared so a repeat call does not destroy these objects again.
         state.CreatedObjects.Clear();
+    }
+
+    internal static void CleanupForHolster(HeldEntity held)
+    {
+        foreach (var (id, state) in ViewSwaps.Where(swap => swap.Value.Held == held).ToList())
+        {
+            RestoreViewSwap(state);
+            ViewSwaps.Remove(id);
+        }
     }
 }

@@ -22,6 +22,10 @@ internal static partial class Glass
     {
     }
 
+    [Conditional("VEIL_GLASSAK_SOURCE_LOGGING")]
+    private static void TraceItem(string stage, HeldEntity held) =>
+        TraceOnce(stage + held?.GetInstanceID(), $"{stage}: {held?.GetItem()?.info?.shortname ?? "<none>"} skin {held?.skinID}");
+
     /// <summary>
     /// Unity's overloaded null check also catches destroyed assets, which then read as
     /// "&lt;missing&gt;" instead of throwing.

@@ -248,8 +248,15 @@ public static class LocalPlayer
 
 public class BaseViewModel : MonoBehaviour
 {
+    [NonSerialized] private List<(SkinnedMeshRenderer renderer, Mesh mesh, Transform[] bones, Material[] materials)> skin;
+
+    /// <summary>The game's re-skin: the skinned renderers get the skin's meshes, bones and materials (those of the first call).</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void UpdateRenderersAndSkin(BasePlayer player) { }
+    public void UpdateRenderersAndSkin(BasePlayer player)
+    {
+        skin ??= GetComponentsInChildren<SkinnedMeshRenderer>(true).Select(r => (r, r.sharedMesh, (Transform[])r.bones, (Material[])r.sharedMaterials)).ToList();
+        foreach (var (renderer, mesh, bones, materials) in skin) (renderer.sharedMesh, renderer.bones, renderer.sharedMaterials) = (mesh, bones, materials);
+    }
 }
 
 public class ViewModel : MonoBehaviour
@@ -427,4 +434,7 @@ public class BaseProjectile : HeldEntity
     }
 
     public Magazine primaryMagazine = new();
+
+    /// <summary>One shot: the magazine loses a round.</summary>
+    public void Fire() => primaryMagazine.contents--;
 }
