@@ -28,6 +28,11 @@ wearable.RenderersLod2 = new Renderer[] { new GameObject("LOD2").AddComponent<Me
 wearable.CacheComponents();
 Console.WriteLine($"Plague LODs after CacheComponents: {wearable.RenderersLod1[0].name}, {wearable.RenderersLod3[0].name}, {wearable.RenderersLod4[0].name}");
 
+// Job 10: the plague suit is in the game's items; the game spawns its wearable.
+var plague = ItemManager.FindItemDefinition("hazmatsuit.plague");
+var plagueWearable = Game.Spawn(plague.GetComponent<ItemModWearable>().entityPrefab.resourcePath).GetComponent<Wearable>();
+Console.WriteLine($"Plague suit: id {plague.itemid}, wearable LOD4 = {plagueWearable.RenderersLod4[0].name}");
+
 Console.WriteLine("SRItems.log:");
 Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log")));
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace JalleLin
 {
-    internal static partial class Plague
+    internal static class Plague
     {
         internal const int ItemId = -2026101205;
         internal const string Shortname = "hazmatsuit.plague";
@@ -14,6 +14,28 @@ namespace JalleLin
 
         private static bool registered;
         private static bool attempted;
+
+        /// <summary>
+        /// Registers the plague wearable in the game's prefab lookup and adds the plague suit, cloned
+        /// from the hazmat suit, to the game's items. Waits while the game has no hazmat suit.
+        /// </summary>
+        internal static void TryInjectItems()
+        {
+            if (registered) return;
+            var parent = ItemManager.FindItemDefinition("hazmatsuit");
+            if (parent == null || attempted) return;
+            attempted = true;
+            var prefab = Assets.Load("SRbundle").LoadAsset<GameObject>(WearablePath) ?? throw new System.IO.InvalidDataException("Plague wearable missing");
+            var wearable = Prefabs.Register(WearablePath, prefab);
+            Glass.PinWeaponPrefab(prefab);
+            var item = Prefabs.Clone(parent.gameObject).GetComponent<ItemDefinition>();
+            item.shortname = Shortname;
+            item.itemid = ItemId;
+            item.GetComponent<ItemModWearable>().entityPrefab = wearable;
+            ItemManager.itemList.Add(item);
+            registered = true;
+            Plugin.Note("Plague suit item injected: " + Shortname);
+        }
 
         /// <summary>
         /// Fills each empty lower LOD slot from the nearest populated level above it, so a level

@@ -35,6 +35,7 @@ public static class Game
         foreach (var entity in go.GetComponentsInChildren<BaseEntity>(true)) entity.PreInitShared();
         foreach (var entity in go.GetComponentsInChildren<BaseEntity>(true)) entity.ClientOnEnable();
         foreach (var entity in go.GetComponentsInChildren<BaseEntity>(true)) entity.PostInitShared();
+        foreach (var wearable in go.GetComponentsInChildren<Wearable>(true)) wearable.CacheComponents();
         return go;
     }
 }

@@ -26,9 +26,17 @@ public sealed class GameFixture
         Paths.GameRootPath = root;
         Paths.BepInExRootPath = Directory.CreateDirectory(Path.Combine(root, "BepInEx")).FullName;
         Game.Start();
+        // The hazmat suit comes later, so that the plague part is seen waiting while the rest runs.
+        var hazmat = ItemManager.FindItemDefinition("hazmatsuit");
+        ItemManager.itemList.Remove(hazmat);
         new Plugin().Load();
         Frames(30);
+        PlagueWaited = ItemManager.FindItemDefinition(Plague.Shortname) == null;
+        ItemManager.itemList.Add(hazmat);
+        Frames(10);
     }
+
+    public static bool PlagueWaited { get; private set; }
 
     /// <summary>The lines of the plug-in's own log so far.</summary>
     public static string Log => File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log"));
