@@ -2,6 +2,7 @@
 // runs frames, then plays each job's game events and prints what the plug-in did.
 using System;
 using System.IO;
+using System.Linq;
 using BepInEx;
 using JalleLin;
 using UnityEngine;
@@ -27,6 +28,20 @@ wearable.RenderersLod0 = new Renderer[] { new GameObject("LOD0").AddComponent<Me
 wearable.RenderersLod2 = new Renderer[] { new GameObject("LOD2").AddComponent<MeshRenderer>() };
 wearable.CacheComponents();
 Console.WriteLine($"Plague LODs after CacheComponents: {wearable.RenderersLod1[0].name}, {wearable.RenderersLod3[0].name}, {wearable.RenderersLod4[0].name}");
+
+// Job 11: the game looks up a modern gesture and plays it on the local player's model, then stops it.
+var player = LocalPlayer.Entity;
+var gesture = player.gestureList.Method_Public_GestureConfig_UInt32_0(900u ^ 568u);
+player.playerModel.Gesture(player, gesture);
+Console.WriteLine($"Gestures: {player.gestureList.AllGestures.Length}; {gesture.gestureName} plays {player.playerModel.animator.playing.name}");
+player.playerModel.StopGesture();
+
+// Job 12: the game opens the gesture menu with every gesture, then steps to the next page.
+var menu = player.GetComponentInChildren<PieMenu>(true);
+menu.options = player.gestureList.AllGestures.Select(g => new PieMenu.MenuOption { name = g.gestureName, sprite = g.icon }).ToArray();
+menu.FinishAndOpen();
+menu.DoNext();
+Console.WriteLine($"Gesture menu page {menu.transform.Find("Page").GetComponent<TMPro.TextMeshProUGUI>().text}: {string.Join(", ", menu.options.Select(o => o.name))}");
 
 Console.WriteLine("SRItems.log:");
 Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log")));

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Il2CppInterop.Runtime.InteropTypes.Arrays;
 using TMPro;
 using UnityEngine;
@@ -59,6 +60,58 @@ internal static partial class GesturePages
             pageLabel.text = $"{page + 1}/{pages.Length}";
         }
         Refresh(menu);
+    }
+
+    internal static void Open(PieMenu instance)
+    {
+        // Only the gesture menu holds options with these gestures' icons.
+        if (!instance.options.Any(IsCustom))
+        {
+            return;
+        }
+        menu = instance;
+        pages = GesturePageLayout.Create(instance.options, IsCustom);
+        page = 0;
+        if (pageLabel == null)
+        {
+            previousLabel = Label("Previous", "<");
+            nextLabel = Label("Next", ">");
+            pageLabel = Label("Page", "");
+        }
+        Show();
+    }
+
+    internal static void Close(PieMenu instance)
+    {
+        if (menu == null || instance.Pointer != menu.Pointer)
+        {
+            return;
+        }
+        menu = null;
+        pages = Array.Empty<PieMenu.MenuOption[]>();
+        Refresh(instance);
+    }
+
+    internal static void Refresh(PieMenu instance)
+    {
+        if (pageLabel == null)
+        {
+            return;
+        }
+        bool paged = Owns(instance);
+        previousLabel.gameObject.SetActive(paged);
+        nextLabel.gameObject.SetActive(paged);
+        pageLabel.gameObject.SetActive(menu != null && instance.Pointer == menu.Pointer);
+    }
+
+    private static bool IsCustom(PieMenu.MenuOption option) => ModernGestures.ForIcon(option.sprite) != null;
+
+    private static TextMeshProUGUI Label(string name, string text)
+    {
+        var label = new GameObject(name).AddComponent<TextMeshProUGUI>();
+        label.transform.SetParent(menu.transform, false);
+        label.text = text;
+        return label;
     }
 
     private static PieMenu menu;

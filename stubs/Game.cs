@@ -281,7 +281,7 @@ public class ViewModel : MonoBehaviour
     public void OnFrame() { }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void Play(string name, int layer) { }
+    public void Play(string name, int layer) => field_Public_BaseViewModel_0?.GetComponent<Animator>()?.Play(name);
 }
 
 public class ViewModelRenderer : MonoBehaviour
@@ -352,10 +352,10 @@ public class PlayerModel : MonoBehaviour
     public Animator animator;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void Gesture(BasePlayer player, GestureConfig config) { }
+    public void Gesture(BasePlayer player, GestureConfig config) => animator.Play(config.gestureCommand);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void StopGesture() { }
+    public void StopGesture() => animator.Play("idle");
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void OnDisable() { }
@@ -399,22 +399,30 @@ public class PieMenu : MonoBehaviour
     public void SetDefaultOption() => defaultOption = options.FirstOrDefault();
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void FinishAndOpen() { }
+    public void FinishAndOpen()
+    {
+        SetDefaultOption();
+        gameObject.SetActive(true);
+    }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void DoPrev() { }
+    public void DoPrev() => Step(-1);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void DoNext() { }
+    public void DoNext() => Step(1);
+
+    /// <summary>Selects the option before or after the selected one, wrapping.</summary>
+    private void Step(int direction) =>
+        field_Private_MenuOption_0 = options[(Array.IndexOf((MenuOption[])options, field_Private_MenuOption_0) + direction + options.Length) % options.Length];
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     private void Update() { }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void Close() { }
+    public void Close() => gameObject.SetActive(false);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void Clear() { }
+    public void Clear() => options = Array.Empty<MenuOption>();
 }
 
 public class BaseProjectile : HeldEntity

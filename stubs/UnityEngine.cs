@@ -339,6 +339,7 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
+        public static T CreateInstance<T>() where T : ScriptableObject => Activator.CreateInstance<T>();
     }
 
     public sealed class Transform : Component, IEnumerable<Transform>
@@ -799,6 +800,12 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public AnimatorCullingMode cullingMode { get; set; }
+
+        /// <summary>The clip of the state last played: a state plays the controller's clip of its name.</summary>
+        public AnimationClip playing { get; private set; }
+
+        public void Play(string state) => playing = runtimeAnimatorController is AnimatorOverrideController o ? o[state]
+            : runtimeAnimatorController?.animationClips.FirstOrDefault(c => c.name == state);
     }
 
     /// <summary>A pose: local position, rotation and scale per child path; sampling applies it.</summary>
