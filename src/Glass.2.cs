@@ -53,6 +53,25 @@ namespace JalleLin
             TryInjectItems();
         }
 
+        /// <summary>
+        /// Loads the view rig, the static world model and the view controller from the bundle once
+        /// and pins them; true when all three are there.
+        /// </summary>
+        private static bool EnsureRuntimeAssets()
+        {
+            if (_viewPrefab == null && _bundle != null)
+            {
+                _viewPrefab = _bundle.LoadAsset<GameObject>(ViewPrefabPath);
+                _worldStaticPrefab = _bundle.LoadAsset<GameObject>(WorldStaticPrefabPath);
+                _viewController = _bundle.LoadAsset<RuntimeAnimatorController>(ViewControllerPath);
+                PinWeaponPrefab(_viewPrefab);
+                PinWeaponPrefab(_worldStaticPrefab);
+                PinAsset(_viewController);
+            }
+
+            return _viewPrefab != null && _worldStaticPrefab != null && _viewController != null;
+        }
+
         private static bool TryLoadPackedBundles(string path)
         {
             bool loaded = false;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 namespace JalleLin
@@ -43,6 +44,12 @@ namespace JalleLin
             }
 
             return null;
+        }
+
+        /// <summary>The first material of that exact name, or null.</summary>
+        private static Material FindMaterial(Material[] materials, string name)
+        {
+            return materials?.FirstOrDefault(material => material != null && material.name == name);
         }
     }
 }

@@ -1,11 +1,25 @@
 using System;
 using System.IO;
+using System.Text;
 using UnityEngine;
 
 namespace JalleLin;
 
 internal static partial class Glass
 {
+    /// <summary>
+    /// Packed format: the ASCII magic "SRPK", then the main bundle and the shader bundle, each an
+    /// Int32 little-endian length followed by that many bytes. False when the magic is not there.
+    /// </summary>
+    private static bool TryLoadPackedBundles(Stream stream)
+    {
+        using var reader = new BinaryReader(stream);
+        if (Encoding.ASCII.GetString(reader.ReadBytes(4)) != "SRPK") return false;
+        _bundle = AssetBundle.LoadFromMemory(reader.ReadBytes(reader.ReadInt32()));
+        _shaderBundle = AssetBundle.LoadFromMemory(reader.ReadBytes(reader.ReadInt32()));
+        return true;
+    }
+
     private static bool TryLoadPackedBundles(byte[] packedBytes)
     {
         try

@@ -48,5 +48,17 @@ namespace JalleLin
         {
             return VariantTint(variant);
         }
+
+        /// <summary>Writes each variant's colour profile to its view glass again.</summary>
+        internal static void RefreshTunedViewRenderers()
+        {
+            foreach (GlassVariant variant in Variants)
+            {
+                if (ViewMaterials.TryGetValue(variant.Shortname, out Material material))
+                {
+                    GlassColor.Track(material, variant, null);
+                }
+            }
+        }
     }
 }

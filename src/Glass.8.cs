@@ -37,6 +37,37 @@ internal static partial class Glass
         }
     }
 
+    /// <summary>
+    /// Adds one item per variant, cloned from the parent item, to the game's item list, once. While
+    /// the parent item is missing it returns, so that the next tick tries again.
+    /// </summary>
+    internal static void TryInjectItems()
+    {
+        if (_injected || _injectBusy) return;
+        var parent = ItemManager.FindItemDefinition(ParentShortname);
+        if (parent == null) return;
+        _injectBusy = true;
+        try
+        {
+            foreach (var variant in Variants)
+            {
+                var def = Prefabs.Clone(parent.gameObject).GetComponent<ItemDefinition>();
+                def.shortname = variant.Shortname;
+                def.itemid = variant.ItemId;
+                def.displayName = variant.DisplayName;
+                def.skin = variant.SkinId;
+                ApplyIcon(def, variant);
+                EnsureCraftable(def, parent);
+                ItemManager.itemList.Add(def);
+            }
+            _injected = true;
+        }
+        finally
+        {
+            _injectBusy = false;
+        }
+    }
+
     private static void EnsureCraftable(ItemDefinition def, ItemDefinition parent)
     {
         var bp = def.GetComponent<ItemBlueprint>();

@@ -150,4 +150,11 @@ internal static partial class Glass
         if (_initialized || packedBytes == null || packedBytes.Length == 0) return;
         CompleteInitialization(host, null, packedBytes);
     }
+
+    /// <summary>Drops the swaps whose view model is gone and the dropped items that are gone.</summary>
+    internal static void RefreshRuntimeState()
+    {
+        foreach (var (id, state) in ViewSwaps) if (state.View == null) ViewSwaps.Remove(id);
+        foreach (var (id, state) in DroppedItems) if (state.World == null) DroppedItems.Remove(id);
+    }
 }

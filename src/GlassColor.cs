@@ -18,14 +18,22 @@ internal static partial class GlassColor
     /// </summary>
     private static readonly Dictionary<string, float[]> SavedDefaults = new()
     {
-        ["Helo"] = new[] { .28f, .34f, .11f, .46f, .82f, .20f, .48f, .50f, 1.60f, .42f },
-        ["Plane"] = new[] { .30f, .38f, .13f, .50f, .86f, .20f, .45f, .50f, 1.70f, .42f },
-        ["Car"] = new[] { .24f, .30f, .10f, .42f, .80f, .15f, .55f, .55f, 1.80f, .35f }
+        ["rifle.glassak"] = new[] { .28f, .34f, .11f, .46f, .82f, .20f, .48f, .50f, 1.60f, .42f },
+        ["rifle.glassak.pale"] = new[] { .30f, .38f, .13f, .50f, .86f, .20f, .45f, .50f, 1.70f, .42f },
+        ["rifle.glassak.jet"] = new[] { .24f, .30f, .10f, .42f, .80f, .15f, .55f, .55f, 1.80f, .35f }
     };
     private static readonly Dictionary<string, Settings> Profiles = new();
     private static Shader _shader;
     private static bool _initialized;
     private static bool _shaderChanged;
+
+    static GlassColor()
+    {
+        // The last three variants reuse the first three rows, in the same order.
+        SavedDefaults["rifle.glassak.desert"] = SavedDefaults["rifle.glassak"];
+        SavedDefaults["rifle.glassak.forest"] = SavedDefaults["rifle.glassak.pale"];
+        SavedDefaults["rifle.glassak.sunset"] = SavedDefaults["rifle.glassak.jet"];
+    }
 
     internal static void Initialize()
     {
@@ -74,6 +82,30 @@ internal static partial class GlassColor
         if (_shaderChanged && !Application.isFocused) { return; }
         _shaderChanged = false;
         Glass.RefreshTunedViewRenderers();
+    }
+
+    /// <summary>
+    /// Writes the variant's profile to the material: every key as a float, and the colour keys also
+    /// as the variant's colours with the key's value as alpha. A renderer, when given, draws it.
+    /// </summary>
+    internal static void Track(Material material, GlassVariant variant, Renderer renderer)
+    {
+        var target = new MaterialTarget { material = material };
+        var profile = Profiles[variant.Shortname];
+        foreach (var key in Keys)
+        {
+            var value = profile.Get(key);
+            SetFloatIfPresent(key, value, ref target);
+            Color? color = key switch
+            {
+                "MainTint" => variant.Base,
+                "BaseColor" or "_BaseColor" => variant.Secondary,
+                "ReflectionColor" => variant.Accent,
+                _ => null
+            };
+            if (color is { } c) { SetColorIfPresent(key, new Color(c.r, c.g, c.b, value), ref target); }
+        }
+        if (renderer != null) { renderer.sharedMaterial = material; }
     }
 
     private struct MaterialTarget { public Material material; }

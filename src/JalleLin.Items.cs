@@ -18,6 +18,31 @@ namespace JalleLin
         {
         }
 
+        /// <summary>
+        /// Sorts the shader bundle's materials into original glass and runtime opaque sources, by
+        /// name; with original glass there, each variant's view and world glass is made from it.
+        /// </summary>
+        private static void LoadShaderBundleAssets()
+        {
+            if (_shaderBundle == null) return;
+            Material original = null;
+            foreach (var material in _shaderBundle.LoadAllAssets<Material>())
+            {
+                if (IsUsableOriginalGlass(material))
+                {
+                    NativeGlassMaterials[material.name] = material;
+                    original ??= material;
+                }
+                else if (IsUsableRuntimeMaterial(material)) RuntimeOpaqueSources[material.name] = material;
+            }
+            if (original == null) return;
+            foreach (var variant in Variants)
+            {
+                ApplyOriginalRustOptics(ViewMaterials[variant.Shortname] = MakeGlassMaterial(original, "VM_" + variant.Shortname, variant), variant, true);
+                ApplyOriginalRustOptics(WorldMaterials[variant.Shortname] = MakeGlassMaterial(original, "WM_" + variant.Shortname, variant), variant, false);
+            }
+        }
+
         private static bool IsUsableOriginalGlass(Material material)
         {
             var usable = material != null

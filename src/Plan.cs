@@ -69,6 +69,14 @@ internal static partial class Plan
     }
 
     /// <summary>
+    /// The warmed rig, registered once in the game's prefab lookup.
+    /// </summary>
+    private static GameObjectRef Template()
+    {
+        return viewPrefab ??= Prefabs.Register("assets/weaponports/planner/planner_rig.prefab", rig);
+    }
+
+    /// <summary>
     /// Loads the rig, world model, controller and sounds once; a loaded rig skips the rest. Each
     /// missing asset throws before anything is pinned.
     /// </summary>

@@ -94,6 +94,7 @@ public class ItemDefinition : MonoBehaviour
     public string shortname;
     public string displayName;
     public Sprite iconSprite;
+    public ulong skin;
     public ItemCategory category;
 
     public ItemBlueprint Blueprint => GetComponent<ItemBlueprint>();
