@@ -2,6 +2,7 @@
 // runs frames, then plays each job's game events and prints what the plug-in did.
 using System;
 using System.IO;
+using System.Linq;
 using BepInEx;
 using JalleLin;
 using UnityEngine;
@@ -27,6 +28,19 @@ wearable.RenderersLod0 = new Renderer[] { new GameObject("LOD0").AddComponent<Me
 wearable.RenderersLod2 = new Renderer[] { new GameObject("LOD2").AddComponent<MeshRenderer>() };
 wearable.CacheComponents();
 Console.WriteLine($"Plague LODs after CacheComponents: {wearable.RenderersLod1[0].name}, {wearable.RenderersLod3[0].name}, {wearable.RenderersLod4[0].name}");
+
+// Job 2: the frames above ran the staged start; the planner prefab now carries the warmed rig.
+var planner = ItemManager.FindItemDefinition("building.planner").GetComponent<ItemModEntity>().entityPrefab.Get().GetComponent<Planner>();
+Console.WriteLine($"Planner view prefab: {planner.field_Private_ViewModel_0.viewModelPrefab.resourcePath}");
+
+// Job 3: the game looks up the injected glass AKs.
+var forest = ItemManager.FindItemDefinition("rifle.glassak.forest");
+Console.WriteLine($"Glass AK items: {string.Join(", ", ItemManager.itemList.Where(i => i.shortname.StartsWith("rifle.glassak")).Select(i => i.shortname))}");
+Console.WriteLine($"{forest.shortname}: id {forest.itemid}, \"{forest.displayName}\", icon {forest.iconSprite.name}, skin {forest.skin}, craftable {forest.Blueprint.userCraftable}");
+
+// Job 8: the glass colour presets in the plug-in's config.
+var presets = File.ReadAllLines(Path.Combine(Paths.ConfigPath, "net.shock.items.melbetix.cfg"));
+Console.WriteLine($"Config presets: {string.Join(" ", presets.Where(l => l.StartsWith("[GlassAK.")))}");
 
 Console.WriteLine("SRItems.log:");
 Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log")));

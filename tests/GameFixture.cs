@@ -26,6 +26,9 @@ public sealed class GameFixture
         Paths.GameRootPath = root;
         Paths.BepInExRootPath = Directory.CreateDirectory(Path.Combine(root, "BepInEx")).FullName;
         Game.Start();
+        // Job 8: a glass preset edited in the config before start, one value out of range.
+        Directory.CreateDirectory(Paths.ConfigPath);
+        File.WriteAllText(Path.Combine(Paths.ConfigPath, "net.shock.items.melbetix.cfg"), "[GlassAK.rifle.glassak.pale]\nOpacityMultiplier = 0.25\nNormalStrength = 9\n");
         new Plugin().Load();
         Frames(30);
     }
