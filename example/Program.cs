@@ -29,6 +29,19 @@ wearable.RenderersLod2 = new Renderer[] { new GameObject("LOD2").AddComponent<Me
 wearable.CacheComponents();
 Console.WriteLine($"Plague LODs after CacheComponents: {wearable.RenderersLod1[0].name}, {wearable.RenderersLod3[0].name}, {wearable.RenderersLod4[0].name}");
 
+// Job 2: the frames above ran the staged start; the planner prefab now carries the warmed rig.
+var planner = ItemManager.FindItemDefinition("building.planner").GetComponent<ItemModEntity>().entityPrefab.Get().GetComponent<Planner>();
+Console.WriteLine($"Planner view prefab: {planner.field_Private_ViewModel_0.viewModelPrefab.resourcePath}");
+
+// Job 3: the game looks up the injected glass AKs.
+var forest = ItemManager.FindItemDefinition("rifle.glassak.forest");
+Console.WriteLine($"Glass AK items: {string.Join(", ", ItemManager.itemList.Where(i => i.shortname.StartsWith("rifle.glassak")).Select(i => i.shortname))}");
+Console.WriteLine($"{forest.shortname}: id {forest.itemid}, \"{forest.displayName}\", icon {forest.iconSprite.name}, skin {forest.skin}, craftable {forest.Blueprint.userCraftable}");
+
+// Job 8: the glass colour presets in the plug-in's config.
+var presets = File.ReadAllLines(Path.Combine(Paths.ConfigPath, "net.shock.items.melbetix.cfg"));
+Console.WriteLine($"Config presets: {string.Join(" ", presets.Where(l => l.StartsWith("[GlassAK.")))}");
+
 // Job 10: the plague suit is in the game's items; the game spawns its wearable.
 var plague = ItemManager.FindItemDefinition("hazmatsuit.plague");
 var plagueWearable = Game.Spawn(plague.GetComponent<ItemModWearable>().entityPrefab.resourcePath).GetComponent<Wearable>();
