@@ -61,6 +61,25 @@ menu.FinishAndOpen();
 menu.DoNext();
 Console.WriteLine($"Gesture menu page {menu.transform.Find("Page").GetComponent<TMPro.TextMeshProUGUI>().text}: {string.Join(", ", menu.options.Select(o => o.name))}");
 
+// Job 4: the game deploys a jet glass AK with 7 rounds, fires a shot, then holsters it.
+var jet = ItemManager.FindItemDefinition("rifle.glassak.jet");
+var ak = Game.Spawn(jet.GetComponent<ItemModEntity>().entityPrefab.resourcePath).GetComponent<BaseProjectile>();
+ak.item = new() { info = jet };
+ak.primaryMagazine.contents = 7;
+ak.OnDeploy();
+ak.field_Private_ViewModel_0.Deploy(ak);
+ak.OnDeployed();
+var view = ak.field_Private_ViewModel_0.field_Public_BaseViewModel_0;
+var body = view.transform.Find("ak").GetComponent<SkinnedMeshRenderer>();
+string Drawn() => $"{body.sharedMesh.name} [{string.Join(", ", body.sharedMaterials.Select(m => m.name))}], controller {view.GetComponent<Animator>().runtimeAnimatorController.name}";
+string Feed() => view.transform.Find("rig/VeilReceiver_A/VeilAmmoRoot_A").localPosition.ToString();
+Console.WriteLine($"Glass AK view: {Drawn()}, bullet feed {Feed()}");
+ak.Fire();
+Frames(1);
+Console.WriteLine($"After a shot: bullet feed {Feed()}");
+ak.OnHolster();
+Console.WriteLine($"Holstered: {Drawn()}");
+
 Console.WriteLine("SRItems.log:");
 Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log")));
 
