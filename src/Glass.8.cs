@@ -274,6 +274,8 @@ internal static partial class Glass
             var renderer = created == null ? null : created.GetComponent<Renderer>();
             if (renderer != null) RegisterViewRenderer(renderer);
         }
+        // Registering enables the ammo's view renderer; the next frame's feed sync hides it again if empty.
+        state.LastAmmo = -1;
     }
 
     private static string BonePath(Transform bone, Transform root)
