@@ -26,8 +26,3 @@ internal static partial class GlassColor
 {
     internal static void Track(Material material, GlassVariant variant, object unused) => throw new NotImplementedException("issue #3");
 }
-
-internal static partial class Plan
-{
-    private static GameObjectRef Template() => throw new NotImplementedException("issue #3");
-}

@@ -39,4 +39,15 @@ internal static partial class Plan
         // Views with no lease are always allowed.
         return true;
     }
+
+    internal static void Tick()
+    {
+        foreach (var (id, lease) in leases)
+        {
+            if (lease.Held == null) expired.Add(id);
+        }
+
+        foreach (var id in expired) Forget(leases[id].Held);
+        expired.Clear();
+    }
 }

@@ -14,6 +14,18 @@ static partial class Plan {
         Cache(view);
     }
 
+    static bool Owns(ViewModel vm) => leases.Values.Any(lease => lease.View == vm);
+
+    static void Draw(BaseViewModel view) {
+        foreach (var renderer in view.GetComponentsInChildren<Renderer>(true)) Register(renderer);
+    }
+
+    internal static void ClothingChanged(BasePlayer player) {
+        foreach (var lease in leases.Values) {
+            if (lease.Instance != null && lease.Held != null && lease.Held.GetComponentInParent<BasePlayer>() == player) Draw(lease.Instance);
+        }
+    }
+
     /// <summary>
     /// Takes the renderer out of normal drawing and hands it to a ViewModelRenderer, which draws it
     /// through the view camera's draw events. Throws if an active renderer ends up with no opaque

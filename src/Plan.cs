@@ -90,4 +90,27 @@ internal static partial class Plan
         Glass.PinWeaponPrefab(world);
         Glass.PinAsset(controller);
     }
+
+    /// <summary>The warmed rig, registered once in the game's prefab lookup.</summary>
+    private static GameObjectRef Template() => viewPrefab ??= Prefabs.Register("assets/weaponports/planner/planner_rig.prefab", rig!);
+
+    /// <summary>
+    /// A dropped planner shows the warmed world model, fitted into the native model's box, and the
+    /// native renderers stop rendering.
+    /// </summary>
+    internal static void Drop(DroppedItem dropped)
+    {
+        if (world == null || dropped.item?.info?.shortname != "building.planner")
+        {
+            return;
+        }
+
+        var native = dropped.GetComponentsInChildren<Renderer>(true);
+        var target = DropShape.BoundsOf(native, dropped.transform);
+        DropShape.Fit(GameObject.Instantiate(world, dropped.transform, false).transform, dropped.transform, target);
+        foreach (var renderer in native)
+        {
+            renderer.forceRenderingOff = true;
+        }
+    }
 }

@@ -189,8 +189,9 @@ public class HeldEntity : BaseEntity
 
     public ObjectPublicUI1SiBoIt1StBaItSiUnique GetItem() => item;
 
+    /// <summary>Deploys the entity's view model.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public virtual void OnDeploy() { }
+    public virtual void OnDeploy() => field_Private_ViewModel_0?.Deploy(this);
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void OnDeployed() { }
@@ -257,6 +258,8 @@ public class ViewModel : MonoBehaviour
     public BaseViewModel field_Public_BaseViewModel_0;
     public HeldEntity field_Public_HeldEntity_0;
     public GameObjectRef viewModelPrefab;
+    /// <summary>How often OnFrame ran: the game calls it from both Update and LateUpdate.</summary>
+    public int updates;
 
     /// <summary>Makes the view model from viewModelPrefab and binds it to the entity.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -277,8 +280,12 @@ public class ViewModel : MonoBehaviour
         field_Public_BaseViewModel_0 = null;
     }
 
+    private void Update() => OnFrame();
+
+    private void LateUpdate() => OnFrame();
+
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public void OnFrame() { }
+    public void OnFrame() => updates++;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Play(string name, int layer) { }
@@ -290,6 +297,8 @@ public class ViewModelRenderer : MonoBehaviour
     public List<Material> opaqueEvents = new();
     public List<Material> transparentEvents = new();
     private Material[] cached = Array.Empty<Material>();
+
+    private void OnEnable() => AddDrawEvents();
 
     public void CacheReferences() => cached = field_Private_Renderer_0 == null ? Array.Empty<Material>() : field_Private_Renderer_0.sharedMaterials;
 
