@@ -29,15 +29,15 @@ wearable.CacheComponents();
 Console.WriteLine($"Plague LODs after CacheComponents: {wearable.RenderersLod1[0].name}, {wearable.RenderersLod3[0].name}, {wearable.RenderersLod4[0].name}");
 
 // Job 9: the local player deploys a planner for two frames and holsters it; a planner is dropped.
-var planner = Game.Spawn("assets/prefabs/tools/planner/planner.entity.prefab", LocalPlayer.Entity.transform).GetComponent<Planner>();
-planner.OnDeploy();
-var planView = planner.field_Private_ViewModel_0;
+var deployed = Game.Spawn("assets/prefabs/tools/planner/planner.entity.prefab", LocalPlayer.Entity.transform).GetComponent<Planner>();
+deployed.OnDeploy();
+var planView = deployed.field_Private_ViewModel_0;
 var drawn = planView.field_Public_BaseViewModel_0.GetComponentInChildren<ViewModelRenderer>();
 Frames(2);
-Console.WriteLine($"Planner view {drawn.transform.root.name}: {drawn.opaqueEvents.Count} opaque and {drawn.transparentEvents.Count} transparent draw events, world model off {planner.GetComponentInChildren<MeshRenderer>().forceRenderingOff}, OnFrame ran {planView.updates} times in 2 frames");
-planner.OnHolster();
+Console.WriteLine($"Planner view {drawn.transform.root.name}: {drawn.opaqueEvents.Count} opaque and {drawn.transparentEvents.Count} transparent draw events, world model off {deployed.GetComponentInChildren<MeshRenderer>().forceRenderingOff}, OnFrame ran {planView.updates} times in 2 frames");
+deployed.OnHolster();
 var dropped = Game.Spawn("assets/prefabs/tools/planner/planner.dropped.prefab").transform;
-Console.WriteLine($"Planner holstered: view active {drawn.gameObject.activeInHierarchy}, world model off {planner.GetComponentInChildren<MeshRenderer>().forceRenderingOff}; dropped planner shows {dropped.Find("SRDropFit").GetChild(0).name}, native model off {dropped.Find("planner_model").GetComponent<MeshRenderer>().forceRenderingOff}");
+Console.WriteLine($"Planner holstered: view active {drawn.gameObject.activeInHierarchy}, world model off {deployed.GetComponentInChildren<MeshRenderer>().forceRenderingOff}; dropped planner shows {dropped.Find("SRDropFit").GetChild(0).name}, native model off {dropped.Find("planner_model").GetComponent<MeshRenderer>().forceRenderingOff}");
 
 Console.WriteLine("SRItems.log:");
 Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log")));
