@@ -67,7 +67,6 @@ var ak = Game.Spawn(jet.GetComponent<ItemModEntity>().entityPrefab.resourcePath)
 ak.item = new() { info = jet };
 ak.primaryMagazine.contents = 7;
 ak.OnDeploy();
-ak.field_Private_ViewModel_0.Deploy(ak);
 ak.OnDeployed();
 var view = ak.field_Private_ViewModel_0.field_Public_BaseViewModel_0;
 var body = view.transform.Find("ak").GetComponent<SkinnedMeshRenderer>();
@@ -79,6 +78,17 @@ Frames(1);
 Console.WriteLine($"After a shot: bullet feed {Feed()}");
 ak.OnHolster();
 Console.WriteLine($"Holstered: {Drawn()}");
+
+// Job 9: the local player deploys a planner for two frames and holsters it; a planner is dropped.
+var deployed = Game.Spawn("assets/prefabs/tools/planner/planner.entity.prefab", LocalPlayer.Entity.transform).GetComponent<Planner>();
+deployed.OnDeploy();
+var planView = deployed.field_Private_ViewModel_0;
+var drawn = planView.field_Public_BaseViewModel_0.GetComponentInChildren<ViewModelRenderer>();
+Frames(2);
+Console.WriteLine($"Planner view {drawn.transform.root.name}: {drawn.opaqueEvents.Count} opaque and {drawn.transparentEvents.Count} transparent draw events, world model off {deployed.GetComponentInChildren<MeshRenderer>().forceRenderingOff}, OnFrame ran {planView.updates} times in 2 frames");
+deployed.OnHolster();
+var dropped = Game.Spawn("assets/prefabs/tools/planner/planner.dropped.prefab").transform;
+Console.WriteLine($"Planner holstered: view active {drawn.gameObject.activeInHierarchy}, world model off {deployed.GetComponentInChildren<MeshRenderer>().forceRenderingOff}; dropped planner shows {dropped.Find("SRDropFit").GetChild(0).name}, native model off {dropped.Find("planner_model").GetComponent<MeshRenderer>().forceRenderingOff}");
 
 Console.WriteLine("SRItems.log:");
 Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log")));
