@@ -46,5 +46,9 @@ namespace JalleLin {
 			}
 			ApplyStaticMaterials(model, worldMaterial, previewMaterial, sourceMaterial);
 		}
+
+		private static void ApplyRackOrientation(Transform displayItem, Transform model) {
+			model.rotation = displayItem.rotation;
+		}
     }
 }

@@ -58,4 +58,11 @@ internal static partial class Glass
 
         return _rackPreviewMaterial;
     }
+
+    /// <summary>The transparent queue (3000) is where Unity draws blended materials.</summary>
+    private static void ApplyGlassTint(Material material, Color tint, bool transparent)
+    {
+        material.color = tint;
+        if (transparent) material.renderQueue = 3000;
+    }
 }

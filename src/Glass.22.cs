@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace JalleLin
 {
 	internal static partial class Glass
@@ -51,6 +53,28 @@ namespace JalleLin
 			UnityEngine.Vector3 size = bounds.size;
 			// Near-zero-size bounds count as failure, leaving the position unchanged.
 			return size.sqrMagnitude > 1E-06f;
+		}
+
+		/// <summary>
+		/// A ported model is measured against inactive native renderers too, a held one only against
+		/// the active ones.
+		/// </summary>
+		private static bool TryGetNativeRendererBounds(UnityEngine.Transform root, UnityEngine.Transform mounted, out UnityEngine.Bounds bounds, bool ported)
+		{
+			UnityEngine.Renderer best = root.GetComponentsInChildren<UnityEngine.Renderer>(ported)
+				.Where(renderer => renderer != null && !renderer.transform.IsChildOf(mounted))
+				.OrderByDescending(renderer => RendererVertexCount(renderer) + (renderer.name.EndsWith("LOD0", System.StringComparison.OrdinalIgnoreCase) ? 1000000 : 0))
+				.FirstOrDefault();
+			bounds = best != null ? best.bounds : default(UnityEngine.Bounds);
+			return best != null;
+		}
+
+		private static int RendererVertexCount(UnityEngine.Renderer renderer)
+		{
+			UnityEngine.SkinnedMeshRenderer skinned = renderer.TryCast<UnityEngine.SkinnedMeshRenderer>();
+			UnityEngine.MeshFilter filter = renderer.GetComponent<UnityEngine.MeshFilter>();
+			UnityEngine.Mesh mesh = skinned != null ? skinned.sharedMesh : filter != null ? filter.sharedMesh : null;
+			return mesh != null ? mesh.vertexCount : 0;
 		}
 	}
 }

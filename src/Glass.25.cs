@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -35,5 +36,62 @@ internal static partial class Glass
         var a = anchor.GetComponentInChildren<Animator>(); if (a != null) { a.runtimeAnimatorController = _bundle?.LoadAsset<RuntimeAnimatorController>("assets/glassak/controller/glass_ak_worldmodel.controller"); a.cullingMode = AnimatorCullingMode.AlwaysAnimate; a.enabled = v.Mode == LimbMode.Advanced; }
         // Shortnames missing from the map get a null world material.
         ApplyStaticMaterials(anchor, WorldMaterials.TryGetValue(v.Shortname, out var m) ? m : null, null, opaque);
+    }
+
+    internal static Transform FindDeep(Transform root, string name)
+    {
+        foreach (Transform child in root)
+            if ((child.name == name ? child : FindDeep(child, name)) is { } found) return found;
+        return null;
+    }
+
+    private static Transform FindNativeModelAnchor(Transform root, Transform marker)
+    {
+        foreach (Transform child in root)
+            if (child != marker && child.GetComponentInChildren<Renderer>(true) != null) return child;
+        return null;
+    }
+
+    private static Transform MountStaticModel(Transform root, GameObject prefab, Transform anchor, bool ported)
+    {
+        if (prefab == null) return null;
+        var model = UnityEngine.Object.Instantiate(prefab, root, false).transform;
+        model.name = MarkerName;
+        AlignStaticToNativeBounds(root, model, anchor, ported);
+        return model;
+    }
+
+    /// <summary>
+    /// Slots are chosen from the renderer's own materials, kept the first time, so a later call sees
+    /// the model's slots rather than the materials given before.
+    /// </summary>
+    private static void ApplyStaticMaterials(Transform model, Material glass, Material preview, Material opaque)
+    {
+        foreach (var renderer in model.GetComponentsInChildren<Renderer>(true))
+        {
+            if (!StaticBaseMaterials.TryGetValue(renderer.GetInstanceID(), out var own))
+                StaticBaseMaterials[renderer.GetInstanceID()] = own = renderer.sharedMaterials;
+            var slots = new Material[own.Length];
+            for (var i = 0; i < own.Length; i++)
+                slots[i] = preview ?? (own[i] != null && own[i].name.Contains("transp", StringComparison.OrdinalIgnoreCase) ? glass ?? own[i] : opaque ??= PortedTemplate());
+            renderer.sharedMaterials = slots;
+        }
+    }
+
+    internal static void ApplyDropped(DroppedItem dropped, ObjectPublicUI1SiBoIt1StBaItSiUnique item)
+    {
+        if (dropped == null || item?.info == null || _worldStaticPrefab == null || !ByItemId.TryGetValue(item.info.itemid, out var v)) return;
+        if (!DroppedItems.TryGetValue(dropped.GetInstanceID(), out var state)) DroppedItems[dropped.GetInstanceID()] = state = new DroppedItemState(dropped, item);
+        if (state.Mounted != null) return;
+        var root = dropped.transform;
+        var native = FindNativeModelAnchor(root, null); if (native == null) return;
+        var renderers = native.GetComponentsInChildren<Renderer>(true);
+        var opaque = FindOpaqueMaterial(renderers);
+        var target = DropShape.BoundsOf(renderers, root);
+        var model = MountStaticModel(root, _worldStaticPrefab, native, true);
+        DropShape.Fit(model, root, target);
+        AlignDroppedBottom(root, model);
+        ApplyStaticMaterials(model, WorldMaterials.TryGetValue(v.Shortname, out var m) ? m : null, null, opaque);
+        state.Mounted = model;
     }
 }

@@ -2,6 +2,7 @@ namespace JalleLin
 {
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Debug = System.Diagnostics.Debug;
 
@@ -38,6 +39,59 @@ state.Suppressed = false;
 // destroyed renderers are skipped.
 for (int i = 0; i < state.Native.Length; i++) if (state.Native[i]) state.Native[i].forceRenderingOff = state.Forced[i];
 }
+}
+
+/// <summary>
+/// A second Register for the same weapon restores the first record before reading the flags, so
+/// the saved flags are never the ones Sync set.
+/// </summary>
+internal static void Register(HeldEntity held, GameObject model)
+{
+if (models.TryGetValue(held.GetInstanceID(), out var old)) Restore(old);
+var native = held.GetComponentsInChildren<Renderer>(true).Where(r => !r.transform.IsChildOf(model.transform)).ToArray();
+var state = models[held.GetInstanceID()] = new State { Held = held, Model = model, Root = held.transform, Native = native, Forced = native.Select(r => r.forceRenderingOff).ToArray() };
+Sync(state);
+}
+
+/// <summary>The entity shows unless the game has disabled it.</summary>
+static void Sync(State state)
+{
+var visible = state.Held && !state.Held.HasFlag(BaseEntity.Flags.Disabled);
+state.Visible = visible;
+if (state.Model) state.Model.SetActive(visible);
+if (!visible) Restore(state);
+else if (!state.Suppressed)
+{
+state.Suppressed = true;
+foreach (var renderer in state.Native) if (renderer) renderer.forceRenderingOff = true;
+}
+}
+
+internal static void Queue(HeldEntity held)
+{
+if (held && queued.Add(held.GetInstanceID())) pending.Enqueue((held, Time.time));
+}
+
+internal static void Tick()
+{
+while (pending.Count > 0 && pending.Peek().time < Time.time)
+{
+var held = pending.Dequeue().held;
+// Forget takes an entity out of queued, so a forgotten one is not mounted here.
+if (queued.Remove(held.GetInstanceID()) && held) Glass.Held(held);
+}
+expired.Clear();
+foreach (var (id, state) in models) if (!state.Held) expired.Add(id);
+foreach (var id in expired) Forget(models[id].Held);
+}
+
+/// <summary>
+/// Keeps a copy of the first pose seen until Forget, since the game may change the same object.
+/// </summary>
+internal static void Prepare(HeldEntity held)
+{
+var pose = held.holsterInfo;
+if (pose != null) poses.TryAdd(held.GetInstanceID(), new HeldEntity.HolsterInfo { holsterOffset = pose.holsterOffset, holsterRotationOffset = pose.holsterRotationOffset });
 }
 
 internal static void Changed(BaseEntity entity)

@@ -1,5 +1,3 @@
-using System;
-
 namespace JalleLin;
 
 /// <summary>
@@ -10,5 +8,6 @@ internal static class Native
     /// <summary>The prefab that a reference names, through the game's prefab lookup.</summary>
     internal static UnityEngine.GameObject Get(GameObjectRef reference) => reference.Get();
 
-    internal static ObjectPublicUI1SiBoIt1StBaItSiUnique GetItem(DroppedItem dropped) => throw new NotImplementedException("issue #5");
+    /// <summary>The item that a dropped item holds.</summary>
+    internal static ObjectPublicUI1SiBoIt1StBaItSiUnique GetItem(DroppedItem dropped) => dropped.item;
 }

@@ -183,6 +183,10 @@ internal static partial class Weapons
                 Run("Plan drop", () => Plan.Drop(__instance));
             }
 
+            [HarmonyPatch(typeof(WeaponRack), nameof(WeaponRack.SetupDisplayItem))]
+            [HarmonyPostfix]
+            private static void Rack(Transform __0, ItemDefinition __1, bool __2, ObjectPublicIt1PlGC1SiItInTrVeUnique __3, int __4, int __5) => Run("Glass rack", () => Glass.ApplyRackModel(__0, __1, __2, __3, __4, __5));
+
             [HarmonyPatch(typeof(BaseEntity), "DestroyShared")]
             [HarmonyPrefix]
             private static void Destroy(BaseEntity __instance)

@@ -27,11 +27,12 @@ public static class Game
         if (FileSystem.cache.ContainsKey(BasePlayer.PrefabPath)) LocalPlayer.Entity = Spawn(BasePlayer.PrefabPath).GetComponent<BasePlayer>();
     }
 
-    /// <summary>Creates an entity from its prefab path, as the game's network layer does.</summary>
-    public static GameObject Spawn(string path, Transform parent = null)
+    /// <summary>Creates an entity from its prefab path, as the game's network layer does; load sets its saved state before init.</summary>
+    public static GameObject Spawn(string path, Transform parent = null, Action<GameObject> load = null)
     {
         var go = UnityEngine.Object.Instantiate(FileSystem.cache[path], parent);
         go.name = path;
+        load?.Invoke(go);
         foreach (var entity in go.GetComponentsInChildren<BaseEntity>(true)) entity.PreInitShared();
         foreach (var entity in go.GetComponentsInChildren<BaseEntity>(true)) entity.ClientOnEnable();
         foreach (var entity in go.GetComponentsInChildren<BaseEntity>(true)) entity.PostInitShared();
@@ -95,6 +96,7 @@ public class ItemDefinition : MonoBehaviour
     public string displayName;
     public Sprite iconSprite;
     public ItemCategory category;
+    public GameObjectRef worldModelPrefab;
 
     public ItemBlueprint Blueprint => GetComponent<ItemBlueprint>();
 }
@@ -151,7 +153,18 @@ public class ObjectPublicIt1PlGC1SiItInTrVeUnique : Il2CppSystem.Object
 
 public class BaseEntity : MonoBehaviour
 {
+    public enum Flags { Disabled = 1 }
+
     public ulong skinID;
+    public Flags flags;
+
+    public bool HasFlag(Flags flag) => (flags & flag) == flag;
+
+    public void SetFlag(Flags flag, bool on)
+    {
+        flags = on ? flags | flag : flags & ~flag;
+        OnFlagsChanged();
+    }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public virtual void PreInitShared() { }
@@ -333,8 +346,24 @@ public class WorldItem : BaseEntity
 
 public class DroppedItem : WorldItem
 {
+    /// <summary>Shows the item by its world model.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public override void PostInitShared() => base.PostInitShared();
+    public override void PostInitShared()
+    {
+        if (item?.info?.worldModelPrefab?.Get() is { } model) UnityEngine.Object.Instantiate(model, transform);
+    }
+}
+
+public class WeaponRack : BaseEntity
+{
+    /// <summary>Puts a display item in its grid cell, turned a quarter per rotation step.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void SetupDisplayItem(Transform displayItem, ItemDefinition itemDef, bool setSkin, ObjectPublicIt1PlGC1SiItInTrVeUnique slot, int gridIndex, int rotation)
+    {
+        displayItem.SetParent(transform, false);
+        displayItem.localPosition = new Vector3(0.3f * gridIndex, 0f, 0f);
+        displayItem.localRotation = Quaternion.Euler(0f, 90f * rotation, 0f);
+    }
 }
 
 public class AnimationEvents : MonoBehaviour

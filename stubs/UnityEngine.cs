@@ -358,6 +358,8 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
+        public bool IsChildOf(Transform parent) => this == parent || parentTransform != null && parentTransform.IsChildOf(parent);
+
         public Transform root => parentTransform == null ? this : parentTransform.root;
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -693,6 +695,7 @@ namespace UnityEngine
             name = source.name;
             shader = source.shader;
             passCount = source.passCount;
+            renderQueue = source.renderQueue;
             declared.UnionWith(source.declared);
             foreach (var (key, value) in source.values) values[key] = value;
         }
@@ -700,6 +703,8 @@ namespace UnityEngine
         public Shader shader { get; set; }
 
         public int passCount { get; internal set; }
+
+        public int renderQueue { get; set; } = 2000;
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 
