@@ -2,6 +2,7 @@
 // runs frames, then plays each job's game events and prints what the plug-in did.
 using System;
 using System.IO;
+using System.Linq;
 using BepInEx;
 using JalleLin;
 using UnityEngine;
@@ -28,8 +29,32 @@ wearable.RenderersLod2 = new Renderer[] { new GameObject("LOD2").AddComponent<Me
 wearable.CacheComponents();
 Console.WriteLine($"Plague LODs after CacheComponents: {wearable.RenderersLod1[0].name}, {wearable.RenderersLod3[0].name}, {wearable.RenderersLod4[0].name}");
 
+// Jobs 5 to 7: a glass AK deployed in hands and holstered, dropped, and shown on a weapon rack.
+var desert = ItemManager.FindItemDefinition("rifle.glassak.desert");
+var held = Game.Spawn(desert.GetComponent<ItemModEntity>().entityPrefab.resourcePath, LocalPlayer.Entity.transform,
+    go => go.GetComponent<HeldEntity>().item = new() { info = desert }).GetComponent<HeldEntity>();
+held.OnDeploy();
+held.OnDeployed();
+held.OnHolster();
+held.OnHolstered();
+var native = held.transform.GetChild(0).GetComponentInChildren<Renderer>();
+Console.WriteLine($"In hands: {Glass(held.transform)}, native {native.bounds.center} hidden: {native.forceRenderingOff}");
+held.DestroyShared();
+Console.WriteLine($"Destroyed: native hidden: {native.forceRenderingOff}");
+var drop = Game.Spawn("assets/prefabs/misc/item drop/item_drop.prefab", null, go => go.GetComponent<DroppedItem>().item = new() { info = desert });
+Console.WriteLine($"Dropped: {Glass(drop.transform)} in native box {drop.transform.GetChild(0).GetComponentInChildren<Renderer>().bounds}");
+var display = UnityEngine.Object.Instantiate(desert.worldModelPrefab.Get()).transform;
+Game.Spawn("assets/prefabs/deployable/weapon racks/weaponrack_wide.prefab").GetComponent<WeaponRack>().SetupDisplayItem(display, desert, false, null, 0, 1);
+Console.WriteLine($"On a rack: {Glass(display)}");
+
 Console.WriteLine("SRItems.log:");
 Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log")));
+
+static string Glass(Transform root)
+{
+    var glass = root.GetComponentsInChildren<Transform>(true).Single(t => t.name == "VeilGlassAkAttach").GetComponentInChildren<Renderer>();
+    return $"glass [{string.Join(", ", glass.sharedMaterials.Select(m => m.name))}] box {glass.bounds}";
+}
 
 static void Frames(int count)
 {

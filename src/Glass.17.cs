@@ -47,8 +47,13 @@ namespace JalleLin {
 			ApplyStaticMaterials(model, worldMaterial, previewMaterial, sourceMaterial);
 		}
 
+		/// <summary>Turns the model about its bounds' centre, so the centring of the mount stays.</summary>
 		private static void ApplyRackOrientation(Transform displayItem, Transform model) {
+			bool centred = TryGetCustomRendererBounds(model, out Bounds before);
 			model.rotation = displayItem.rotation;
+			if (centred && TryGetCustomRendererBounds(model, out Bounds after)) {
+				model.position += before.center - after.center;
+			}
 		}
     }
 }

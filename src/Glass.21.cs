@@ -52,9 +52,9 @@ namespace JalleLin
 				score = sizeDelta.x * sizeDelta.x / UnityEngine.Mathf.Max(0.0001f, nativeSize.x * nativeSize.x)
 					+ sizeDelta.y * sizeDelta.y / UnityEngine.Mathf.Max(0.0001f, nativeSize.y * nativeSize.y)
 					+ sizeDelta.z * sizeDelta.z / UnityEngine.Mathf.Max(0.0001f, nativeSize.z * nativeSize.z);
-				// Strict less-than keeps the earliest orientation on ties, and identity wins if no
-				// orientation yields bounds.
-				if (score < bestScore)
+				// The margin keeps the earliest orientation on ties that rounding would break (a half
+				// turn gives the same box), and identity wins if no orientation yields bounds.
+				if (score < bestScore - 1E-05f)
 				{
 					bestScore = score;
 					bestIndex = index;
