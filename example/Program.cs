@@ -84,8 +84,8 @@ Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.
 
 static string Glass(Transform root)
 {
-    var glass = root.GetComponentsInChildren<Transform>(true).Single(t => t.name == "VeilGlassAkAttach").GetComponentInChildren<Renderer>();
-    return $"glass [{string.Join(", ", glass.sharedMaterials.Select(m => m.name))}] box {glass.bounds}";
+    var glass = root.GetComponentsInChildren<Transform>(true).SingleOrDefault(t => t.name == "VeilGlassAkAttach")?.GetComponentInChildren<Renderer>();
+    return glass == null ? "no glass model" : $"glass [{string.Join(", ", glass.sharedMaterials.Select(m => m.name))}] box {glass.bounds}";
 }
 
 static void Frames(int count)
