@@ -38,6 +38,24 @@ var forest = ItemManager.FindItemDefinition("rifle.glassak.forest");
 Console.WriteLine($"Glass AK items: {string.Join(", ", ItemManager.itemList.Where(i => i.shortname.StartsWith("rifle.glassak")).Select(i => i.shortname))}");
 Console.WriteLine($"{forest.shortname}: id {forest.itemid}, \"{forest.displayName}\", icon {forest.iconSprite.name}, skin {forest.skin}, craftable {forest.Blueprint.userCraftable}");
 
+// Jobs 5 to 7: a glass AK deployed in hands and holstered, dropped, and shown on a weapon rack.
+var desert = ItemManager.FindItemDefinition("rifle.glassak.desert");
+var held = Game.Spawn(desert.GetComponent<ItemModEntity>().entityPrefab.resourcePath, LocalPlayer.Entity.transform,
+    go => go.GetComponent<HeldEntity>().item = new() { info = desert }).GetComponent<HeldEntity>();
+held.OnDeploy();
+held.OnDeployed();
+held.OnHolster();
+held.OnHolstered();
+var native = held.transform.GetChild(0).GetComponentInChildren<Renderer>();
+Console.WriteLine($"In hands: {Glass(held.transform)}, native {native.bounds.center} hidden: {native.forceRenderingOff}");
+held.DestroyShared();
+Console.WriteLine($"Destroyed: native hidden: {native.forceRenderingOff}");
+var drop = Game.Spawn("assets/prefabs/misc/item drop/item_drop.prefab", null, go => go.GetComponent<DroppedItem>().item = new() { info = desert });
+Console.WriteLine($"Dropped: {Glass(drop.transform)} in native box {drop.transform.GetChild(0).GetComponentInChildren<Renderer>().bounds}");
+var display = UnityEngine.Object.Instantiate(desert.worldModelPrefab.Get()).transform;
+Game.Spawn("assets/prefabs/deployable/weapon racks/weaponrack_wide.prefab").GetComponent<WeaponRack>().SetupDisplayItem(display, desert, false, null, 0, 1);
+Console.WriteLine($"On a rack: {Glass(display)}");
+
 // Job 8: the glass colour presets in the plug-in's config.
 var presets = File.ReadAllLines(Path.Combine(Paths.ConfigPath, "net.shock.items.melbetix.cfg"));
 Console.WriteLine($"Config presets: {string.Join(" ", presets.Where(l => l.StartsWith("[GlassAK.")))}");
@@ -74,6 +92,12 @@ Console.WriteLine($"Planner holstered: view active {drawn.gameObject.activeInHie
 
 Console.WriteLine("SRItems.log:");
 Console.WriteLine(File.ReadAllText(Path.Combine(Paths.BepInExRootPath, "SRItems.log")));
+
+static string Glass(Transform root)
+{
+    var glass = root.GetComponentsInChildren<Transform>(true).SingleOrDefault(t => t.name == "VeilGlassAkAttach")?.GetComponentInChildren<Renderer>();
+    return glass == null ? "no glass model" : $"glass [{string.Join(", ", glass.sharedMaterials.Select(m => m.name))}] box {glass.bounds}";
+}
 
 static void Frames(int count)
 {
