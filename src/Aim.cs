@@ -5,7 +5,7 @@ namespace JalleLin;
 /// <summary>
 /// Readonly fields keep references and the positions and rotations captured for point and target.
 /// </summary>
-internal sealed partial class Aim
+internal sealed class Aim
 {
     private readonly GameObject stableAnchor;
     private readonly Transform point, target, pointParent, targetParent;
