@@ -7,17 +7,7 @@ using BepInEx;
 using JalleLin;
 using UnityEngine;
 
-var root = Path.Combine(Path.GetTempPath(), "jallelin-example-" + Guid.NewGuid().ToString("N"));
-var source = Path.Combine(AppContext.BaseDirectory, "game");
-foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-{
-    var target = Path.Combine(root, Path.GetRelativePath(source, file));
-    Directory.CreateDirectory(Path.GetDirectoryName(target)!);
-    File.Copy(file, target);
-}
-Paths.GameRootPath = root;
-Paths.BepInExRootPath = Directory.CreateDirectory(Path.Combine(root, "BepInEx")).FullName;
-
+Game.Install(Path.Combine(AppContext.BaseDirectory, "game"));
 Game.Start();
 new Plugin().Load();
 Frames(30);

@@ -12,6 +12,20 @@ using UnityEngine;
 
 public static class Game
 {
+    /// <summary>The host's part: copies a game folder to a new temporary folder and points BepInEx's paths there.</summary>
+    public static void Install(string source)
+    {
+        var root = Path.Combine(Path.GetTempPath(), "jallelin-" + Guid.NewGuid().ToString("N"));
+        foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        {
+            var target = Path.Combine(root, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+            File.Copy(file, target);
+        }
+        Paths.GameRootPath = root;
+        Paths.BepInExRootPath = Directory.CreateDirectory(Path.Combine(root, "BepInEx")).FullName;
+    }
+
     /// <summary>Loads every content bundle, registers its prefabs and items, and spawns the local player.</summary>
     public static void Start()
     {

@@ -15,16 +15,7 @@ public sealed class GameFixture
 {
     public GameFixture()
     {
-        var root = Path.Combine(Path.GetTempPath(), "jallelin-tests-" + Guid.NewGuid().ToString("N"));
-        var source = Path.Combine(AppContext.BaseDirectory, "game");
-        foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-        {
-            var target = Path.Combine(root, Path.GetRelativePath(source, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target)!);
-            File.Copy(file, target);
-        }
-        Paths.GameRootPath = root;
-        Paths.BepInExRootPath = Directory.CreateDirectory(Path.Combine(root, "BepInEx")).FullName;
+        Game.Install(Path.Combine(AppContext.BaseDirectory, "game"));
         Game.Start();
         // The hazmat suit comes later, so that the plague part is seen waiting while the rest runs.
         var hazmat = ItemManager.FindItemDefinition("hazmatsuit");
