@@ -44,10 +44,6 @@ namespace BepInEx.Logging
 
         private void Write(string level, object data) => Console.WriteLine($"[{level,-7}:{SourceName,10}] {data}");
 
-        public void LogInfo(object data) => Write("Info", data);
-
-        public void LogWarning(object data) => Write("Warning", data);
-
         public void LogError(object data) => Write("Error", data);
     }
 
@@ -108,8 +104,6 @@ namespace BepInEx.Configuration
     {
         private T value;
 
-        public event EventHandler SettingChanged;
-
         public T Value
         {
             get => value;
@@ -119,7 +113,6 @@ namespace BepInEx.Configuration
                 if (Equals(this.value, clamped)) return;
                 this.value = clamped;
                 File?.Save();
-                SettingChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 

@@ -155,7 +155,6 @@ public static class ItemManager
 [Serializable]
 public class ObjectPublicUI1SiBoIt1StBaItSiUnique : Il2CppSystem.Object
 {
-    public uint uid;
     public ItemDefinition info;
     public ulong skin;
 }
@@ -491,7 +490,6 @@ public class BaseProjectile : HeldEntity
     [Serializable]
     public class Magazine
     {
-        public int capacity;
         public int contents;
     }
 

@@ -18,8 +18,6 @@ namespace Il2CppInterop.Runtime.InteropTypes
             Pointer = pointer != IntPtr.Zero ? pointer : (IntPtr)Interlocked.Add(ref lastPointer, 16);
 
         public T TryCast<T>() where T : Il2CppObjectBase => this as T;
-
-        public T Cast<T>() where T : Il2CppObjectBase => (T)this;
     }
 }
 
@@ -53,8 +51,6 @@ namespace Il2CppInterop.Runtime.InteropTypes.Arrays
 
     public sealed class Il2CppStructArray<T> : Il2CppArrayBase<T> where T : unmanaged
     {
-        public Il2CppStructArray(long size) : base(new T[size]) { }
-
         public Il2CppStructArray(T[] items) : base(items) { }
 
         public static implicit operator Il2CppStructArray<T>(T[] items) => items == null ? null : new(items);
@@ -81,13 +77,9 @@ namespace Il2CppSystem.Collections.Generic
 
         public TValue this[TKey key] { get => map[key]; set => map[key] = value; }
 
-        public void Add(TKey key, TValue value) => map.Add(key, value);
-
         public bool ContainsKey(TKey key) => map.ContainsKey(key);
 
         public bool TryGetValue(TKey key, out TValue value) => map.TryGetValue(key, out value);
-
-        public bool Remove(TKey key) => map.Remove(key);
 
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator() => map.GetEnumerator();
 
@@ -98,15 +90,9 @@ namespace Il2CppSystem.Collections.Generic
     {
         private readonly System.Collections.Generic.List<T> items = new();
 
-        public int Count => items.Count;
-
-        public T this[int index] { get => items[index]; set => items[index] = value; }
-
         public void Add(T item) => items.Add(item);
 
         public bool Remove(T item) => items.Remove(item);
-
-        public void Clear() => items.Clear();
 
         public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
 

@@ -355,8 +355,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
 
-        public int childCount => children.Count;
-
         public Transform GetChild(int index) => children[index];
 
         public bool IsChildOf(Transform parent) => this == parent || parentTransform != null && parentTransform.IsChildOf(parent);
@@ -396,10 +394,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
-        public Vector3 forward => rotation * Vector3.forward;
-
-        public Vector3 up => rotation * Vector3.up;
-
         public Vector3 TransformPoint(Vector3 point)
         {
             var local = localPosition + localRotation * Vector3.Scale(localScale, point);
@@ -436,14 +430,11 @@ namespace UnityEngine
 
         public static float time { get; private set; }
 
-        public static float deltaTime { get; private set; }
-
         public static float realtimeSinceStartup { get; private set; }
 
         internal static void Advance(float seconds)
         {
             frameCount++;
-            deltaTime = seconds;
             time += seconds;
             realtimeSinceStartup += seconds;
         }
@@ -530,8 +521,6 @@ namespace UnityEngine
 
         public static Vector3 forward => new(0, 0, 1);
 
-        public static Vector3 right => new(1, 0, 0);
-
         public float sqrMagnitude => N.LengthSquared();
 
         public float magnitude => N.Length();
@@ -541,8 +530,6 @@ namespace UnityEngine
         public static Vector3 Min(Vector3 a, Vector3 b) => new(Num.Vector3.Min(a.N, b.N));
 
         public static Vector3 Max(Vector3 a, Vector3 b) => new(Num.Vector3.Max(a.N, b.N));
-
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.N + b.N);
 
