@@ -147,8 +147,6 @@ public static class ItemManager
     public static bool Ready() => loaded;
 
     public static ItemDefinition FindItemDefinition(string shortname) => itemList.FirstOrDefault(i => i != null && i.shortname == shortname);
-
-    public static ItemDefinition FindItemDefinition(int itemid) => itemList.FirstOrDefault(i => i != null && i.itemid == itemid);
 }
 
 /// <summary>An item (the game's Item class, under its Il2CppInterop name).</summary>
