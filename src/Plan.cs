@@ -105,7 +105,7 @@ internal static partial class Plan
     /// </summary>
     internal static void Drop(DroppedItem dropped)
     {
-        if (world == null || dropped.item?.info?.shortname != "building.planner")
+        if (world == null || Native.GetItem(dropped)?.info?.shortname != "building.planner")
         {
             return;
         }
