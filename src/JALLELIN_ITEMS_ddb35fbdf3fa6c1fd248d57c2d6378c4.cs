@@ -1,8 +1,7 @@
 namespace JalleLin;
 
 /// <summary>
-/// The constants that GestureHooks reads: DoNext steps one page forward; in Update the first key
-/// (RightArrow) steps forward and the second (LeftArrow) back.
+/// The constants that GestureHooks reads.
 /// </summary>
 internal static class JALLELIN_ITEMS_ddb35fbdf3fa6c1fd248d57c2d6378c4
 {
