@@ -38,7 +38,7 @@ internal static partial class Glass
         ApplyStaticMaterials(anchor, WorldMaterials.TryGetValue(v.Shortname, out var m) ? m : null, null, opaque);
     }
 
-    internal static Transform FindDeep(Transform root, string name)
+    private static Transform FindDeep(Transform root, string name)
     {
         foreach (Transform child in root)
             if ((child.name == name ? child : FindDeep(child, name)) is { } found) return found;
