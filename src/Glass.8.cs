@@ -81,12 +81,12 @@ internal static partial class Glass
         }
 
         bp.NeedsSteamItem = parent.itemid > 0;
-        // Each flag is copied from a different flag on the parent's blueprint, and is false when
+        // Each flag is copied from the same flag on the parent's blueprint, and is false when
         // the parent has no blueprint.
         bp.defaultBlueprint =
-            (parent.Blueprint != null && parent.Blueprint.isResearchable);
+            (parent.Blueprint != null && parent.Blueprint.defaultBlueprint);
         bp.isResearchable =
-            (parent.Blueprint != null && parent.Blueprint.userCraftable);
+            (parent.Blueprint != null && parent.Blueprint.isResearchable);
         // Weapons stay user-craftable even when the parent's blueprint is missing or not
         // craftable.
         bp.userCraftable = (parent.Blueprint != null && parent.Blueprint.userCraftable) || (parent.category == ItemCategory.Weapon);
