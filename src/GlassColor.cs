@@ -57,10 +57,11 @@ internal static class GlassColor
             Plugin.Settings.Bind(section, "Shader", NativeShader, "Saved material preset shader; in-game tuning editor is archived.");
             for (var i = 0; i < Keys.Length; i++)
             {
-                // Every key is clamped to 0..1 except NormalStrength, which allows up to 1.5; Get
-                // relies on this range being an AcceptableValueRange.
+                // Every key is clamped to 0..1 except NormalStrength, which allows up to 1.5, and
+                // EdgeTintPower, which allows up to 2; Get relies on this range being an
+                // AcceptableValueRange.
                 Values[Keys[i]] = Plugin.Settings.Bind(section, Keys[i], defaults[i],
-                    new ConfigDescription(Keys[i], new AcceptableValueRange<float>(0f, Keys[i] == "NormalStrength" ? 1.5f : 1f)));
+                    new ConfigDescription(Keys[i], new AcceptableValueRange<float>(0f, Keys[i] == "NormalStrength" ? 1.5f : Keys[i] == "EdgeTintPower" ? 2f : 1f)));
             }
         }
 
