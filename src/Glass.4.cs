@@ -1,5 +1,5 @@
 using UnityEngine;
-using System.Diagnostics;
+using Debug = System.Diagnostics.Debug;
 
 namespace JalleLin;
 internal static partial class Glass
