@@ -39,7 +39,7 @@ namespace JalleLin
             }
             else if (text == "_red")
             {
-                result = new Color(0.78f, MuzzleForwardOffset, 0.035f, 1f);
+                result = new Color(0.78f, 0.05f, 0.035f, 1f);
             }
             return result;
         }
