@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// The constructor discards its name argument, so the attribute only marks handlers.
 /// </summary>
-internal class TorleDorAtrribute: Attribute
+internal class TorleDorAttribute: Attribute
 {
-	public TorleDorAtrribute(string name) { }
+	public TorleDorAttribute(string name) { }
 }
