@@ -7,125 +7,95 @@ namespace JalleLin
     {
         private static void LoadBundleAssets()
         {
-            var audioClips = default(AudioClip[]);
-
-            var materials = default(Material[]);
-
-            var defaultViewMaterial = default(Material);
-
-            var defaultWorldMaterial = default(Material);
-
             // Without a bundle, nothing is loaded and the existing sounds, clips and materials are
             // left as they were.
-            var flag = Glass._bundle == null;
-
-            if (flag)
+            if (_bundle == null)
             {
                 return;
             }
 
-            audioClips = Glass._bundle.LoadAllAssets<AudioClip>();
+            var audioClips = _bundle.LoadAllAssets<AudioClip>();
 
-            var flag2 = audioClips != null;
-
-            if (flag2)
+            if (audioClips != null)
             {
-                var array = audioClips;
-
-                for (var num = 0; num < array.Length; num++)
+                for (var i = 0; i < audioClips.Length; i++)
                 {
-                    var audioClip = array[num];
+                    var audioClip = audioClips[i];
 
-                    var flag3 = audioClip == null;
-
-                    if (flag3)
+                    if (audioClip == null)
                     {
                         continue;
                     }
 
-                    Glass.PinAsset(audioClip);
+                    PinAsset(audioClip);
 
-                    Glass.Sounds[audioClip.name] = audioClip;
+                    Sounds[audioClip.name] = audioClip;
 
                     // Each clip is stored under both its raw name and its extension-stripped name.
                     // A later clip with the same key overwrites the earlier one.
-                    Glass.Sounds[Path.GetFileNameWithoutExtension(audioClip.name)] = audioClip;
+                    Sounds[Path.GetFileNameWithoutExtension(audioClip.name)] = audioClip;
                 }
             }
 
             // Cleared first so Count reflects only this pass, which the loop's stop test relies
             // on.
-            Glass.BulletFeedClips.Clear();
+            BulletFeedClips.Clear();
 
-            var num2 = 0;
+            var index = 0;
 
-            var bulletFeedClip = default(AnimationClip);
-
-            bool flag5;
+            bool done;
 
             do
             {
                 // The :00 format pads to two digits, so index 7 becomes "bulletfed_07".
-                var text = $"assets/glassak/viewmodel/bulletfed_{num2:00}.anim";
+                var bulletFeedClip = _bundle.LoadAsset<AnimationClip>($"assets/glassak/viewmodel/bulletfed_{index:00}.anim");
 
-                bulletFeedClip = Glass._bundle.LoadAsset<AnimationClip>(text);
-
-                var flag6 = bulletFeedClip == null;
-
-                if (!flag6)
+                if (bulletFeedClip != null)
                 {
-                    Glass.PinAsset(bulletFeedClip);
+                    PinAsset(bulletFeedClip);
 
-                    Glass.BulletFeedClips[num2] = bulletFeedClip;
+                    BulletFeedClips[index] = bulletFeedClip;
                 }
 
-                // Stops at the first missing index, since a miss leaves Count equal to num2. With
-                // files 00, 01 and 02 present, three clips load and the check at num2 = 3 (Count
+                // Stops at the first missing index, since a miss leaves Count equal to index. With
+                // files 00, 01 and 02 present, three clips load and the check at index = 3 (Count
                 // 3) ends the loop. Keys therefore stay contiguous from 0.
-                flag5 = num2 > Glass.BulletFeedClips.Count - 1 ? true : false;
+                done = index > BulletFeedClips.Count - 1;
 
-                num2++;
+                index++;
             }
-            while (!flag5);
+            while (!done);
 
-            materials = Glass._bundle.LoadAllAssets<Material>();
+            var materials = _bundle.LoadAllAssets<Material>();
 
-            var array2 = materials;
-
-            if (array2 != null)
+            if (materials != null)
             {
-                for (var m = 0; m < array2.Length; m++)
+                for (var m = 0; m < materials.Length; m++)
                 {
-                    var material = array2[m];
-
-                    Glass.PinAsset(material);
+                    PinAsset(materials[m]);
                 }
             }
 
-            defaultViewMaterial = Glass.FindMaterial(materials, "v_ar_glass_transp");
+            var defaultViewMaterial = FindMaterial(materials, "v_ar_glass_transp");
 
-            defaultWorldMaterial = Glass.FindMaterial(materials, "w_ar_glass_transp");
+            var defaultWorldMaterial = FindMaterial(materials, "w_ar_glass_transp");
 
-            foreach (var glassVariant in Glass.Variants)
+            foreach (var glassVariant in Variants)
             {
                 // If neither the variant material nor the base material exists, that variant gets
                 // no entry. A repeated Shortname overwrites the earlier entry.
-                var viewModelGlassMaterial = (Glass.FindMaterial(materials, "v_ar_glass_transp" + glassVariant.Suffix) ?? defaultViewMaterial);
+                var viewModelGlassMaterial = FindMaterial(materials, "v_ar_glass_transp" + glassVariant.Suffix) ?? defaultViewMaterial;
 
-                var worldModelGlassMaterial = (Glass.FindMaterial(materials, "w_ar_glass_transp" + glassVariant.Suffix) ?? defaultWorldMaterial);
+                var worldModelGlassMaterial = FindMaterial(materials, "w_ar_glass_transp" + glassVariant.Suffix) ?? defaultWorldMaterial;
 
-                var flag7 = viewModelGlassMaterial != null;
-
-                if (flag7)
+                if (viewModelGlassMaterial != null)
                 {
-                    Glass.ViewMaterials[glassVariant.Shortname] = Glass.MakeGlassMaterial(viewModelGlassMaterial, "VM_" + glassVariant.Shortname, glassVariant);
+                    ViewMaterials[glassVariant.Shortname] = MakeGlassMaterial(viewModelGlassMaterial, "VM_" + glassVariant.Shortname, glassVariant);
                 }
 
-                var flag8 = worldModelGlassMaterial != null;
-
-                if (flag8)
+                if (worldModelGlassMaterial != null)
                 {
-                    Glass.WorldMaterials[glassVariant.Shortname] = Glass.MakeGlassMaterial(worldModelGlassMaterial, "WM_" + glassVariant.Shortname, glassVariant);
+                    WorldMaterials[glassVariant.Shortname] = MakeGlassMaterial(worldModelGlassMaterial, "WM_" + glassVariant.Shortname, glassVariant);
                 }
             }
         }
