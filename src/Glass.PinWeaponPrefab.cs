@@ -1,5 +1,4 @@
 using UnityEngine;
-using Debug = System.Diagnostics.Debug;
 
 namespace JalleLin;
 internal static partial class Glass
@@ -11,7 +10,6 @@ internal static partial class Glass
     /// </summary>
     internal static void PinWeaponPrefab(GameObject prefab)
     {
-        Debug.Assert(true);
         if (prefab == null) return;
         PinAsset(prefab);
         // Passing true includes inactive children, so parts hidden at load time are pinned too.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Debug = System.Diagnostics.Debug;
 
 namespace JalleLin;
 
@@ -12,8 +11,6 @@ internal static partial class Glass
     /// </summary>
     private static Material PortedTemplate()
     {
-        Debug.Assert(true);
-
         if (portedTemplate != null) return portedTemplate;
 
         GameObject parent;
@@ -48,8 +45,6 @@ internal static partial class Glass
 
     internal static void RegisterViewRenderer(Renderer renderer)
     {
-        Debug.Assert(true);
-
         var viewObject = renderer.gameObject;
         var was = viewObject.activeSelf;
         // Forced active while rebinding, then restored to its prior state.

@@ -1,6 +1,4 @@
-#define DEBUG
 using System;
-using System.Diagnostics;
 using UnityEngine;
 
 namespace JalleLin;
@@ -13,7 +11,6 @@ internal static partial class Glass
     /// </summary>
     private static Material[] PrepareViewMaterials(Material[] sourceMaterials, Material glass, Material opaqueTemplate)
     {
-        System.Diagnostics.Debug.Assert(true);
         Material[] array;
         if (sourceMaterials == null)
         {

@@ -1,11 +1,9 @@
 using UnityEngine;
-using System.Diagnostics;
 
 namespace JalleLin;
 
 internal static partial class Plan {
 	internal static void Clear(ViewModel vm) {
-		System.Diagnostics.Debug.Assert(true);
 		if (!Owns(vm)) return;
 
 		foreach (var lease in leases.Values) {
@@ -22,7 +20,6 @@ internal static partial class Plan {
 	}
 
 	private static void Track(ViewModel vm, BaseViewModel view) {
-		System.Diagnostics.Debug.Assert(true);
 		foreach (var lease in leases.Values) {
 			// Every lease's outdated instance is retired, not only the one for this screen.
 			if (lease.Instance != view) Retire(lease.Instance);

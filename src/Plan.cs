@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Debug = System.Diagnostics.Debug;
 
 namespace JalleLin;
 internal static partial class Plan
@@ -31,7 +30,6 @@ internal static partial class Plan
     /// </summary>
     internal static void Install()
     {
-        Debug.Assert(true);
         if (installed)
         {
             return;
@@ -82,7 +80,6 @@ internal static partial class Plan
     /// </summary>
     internal static void Warm()
     {
-        Debug.Assert(true);
         if (rig != null)
         {
             return;
