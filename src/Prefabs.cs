@@ -56,29 +56,27 @@ namespace JalleLin
             return new GameObjectRef { guid = guid };
         }
 
-        #region Purpose: Clone a prefab
         internal static GameObject Clone(GameObject source)
         {
             if (templates == null)
             {
-                var article = new GameObject("SRTemplates");
-                templates = article.transform;
+                var container = new GameObject("SRTemplates");
+                templates = container.transform;
                 // The container is turned off before anything is parented to it, so every clone
                 // starts out inactive.
-                article.SetActive(false);
+                container.SetActive(false);
                 // Keeps the container and all clones alive across scene loads.
-                GameObject.DontDestroyOnLoad(article);
+                GameObject.DontDestroyOnLoad(container);
             }
             // Parenting under the inactive container keeps the clone from running Awake or Start,
             // and passing false keeps the source's local position, rotation and scale rather than
             // its world placement.
-            var fab = GameObject.Instantiate(source, templates, false);
+            var clone = GameObject.Instantiate(source, templates, false);
             // The clone is set inactive too, so it stays off even after it is moved out of the
             // container.
-            fab.SetActive(false);
-            return fab;
+            clone.SetActive(false);
+            return clone;
         }
         private static Transform templates;
-        #endregion Purpose: Clone a prefab
     }
 }
