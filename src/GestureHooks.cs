@@ -50,7 +50,7 @@ internal static partial class GestureHooks
 	{
 		BasePlayer player = LocalPlayer.Entity;
 
-		if ((UnityEngine.Object)player?.GestureViewModel == (UnityEngine.Object)__instance)
+		if (player?.GestureViewModel == __instance)
 			Run(() => ModernGestures.View(player));
 	}
 
@@ -74,7 +74,7 @@ internal static partial class GestureHooks
 	{
 		BasePlayer player = LocalPlayer.Entity;
 
-		if ((UnityEngine.Object)player?.GestureViewModel == (UnityEngine.Object)__instance)
+		if (player?.GestureViewModel == __instance)
 			Run(() => ModernGestures.RestoreView(player));
 	}
 

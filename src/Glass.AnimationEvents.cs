@@ -21,20 +21,18 @@ namespace JalleLin
             }
             else
             {
-                animationEvents = ((Component)animator).GetComponent<AnimationEvents>();
-                bool flag = animationEvents == null;
-                if (flag)
+                animationEvents = animator.GetComponent<AnimationEvents>();
+                if (animationEvents == null)
                 {
-                    animationEvents = ((Component)animator).gameObject.AddComponent<AnimationEvents>();
+                    animationEvents = animator.gameObject.AddComponent<AnimationEvents>();
                 }
                 // Root and target are rebound on every call, even for a reused handler, so it
                 // follows the latest item.
-                animationEvents.rootObject = ((Component)animator).transform;
+                animationEvents.rootObject = animator.transform;
                 animationEvents.targetEntity = target;
                 // Without a source, a newly added handler keeps component defaults for its folders
                 // and clip weights.
-                bool flag2 = source != null;
-                if (flag2)
+                if (source != null)
                 {
                     animationEvents.localFolder = source.localFolder;
                     animationEvents.customLocalFolder = source.customLocalFolder;

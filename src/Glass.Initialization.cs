@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Il2CppInterop.Runtime.InteropTypes.Arrays;
 using UnityEngine;
 
 namespace JalleLin
@@ -24,7 +23,7 @@ namespace JalleLin
                 {
                     // The packed format is tried first; only when it fails are the bytes read as a
                     // single plain Unity bundle.
-                    _bundle = AssetBundle.LoadFromMemory((Il2CppStructArray<byte>)packedBytes);
+                    _bundle = AssetBundle.LoadFromMemory(packedBytes);
                 }
             }
             else if (path != null)

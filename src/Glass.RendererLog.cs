@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using Il2CppInterop.Runtime.InteropTypes;
 using UnityEngine;
 
 namespace JalleLin;
@@ -25,7 +24,7 @@ internal static partial class Glass
 
         try
         {
-            SkinnedMeshRenderer skinnedMeshRenderer = ((Il2CppObjectBase)renderer).TryCast<SkinnedMeshRenderer>();
+            SkinnedMeshRenderer skinnedMeshRenderer = renderer.TryCast<SkinnedMeshRenderer>();
             if (skinnedMeshRenderer != null)
             {
                 meshName = skinnedMeshRenderer.sharedMesh != null ? skinnedMeshRenderer.sharedMesh.name : "<none>";
@@ -39,7 +38,7 @@ internal static partial class Glass
             {
                 // Non-skinned renderers take their mesh from a MeshFilter on the same object; bone
                 // count and root bone stay at their defaults.
-                MeshFilter component = ((Component)renderer).GetComponent<MeshFilter>();
+                MeshFilter component = renderer.GetComponent<MeshFilter>();
                 meshName = component != null && component.sharedMesh != null ? component.sharedMesh.name : "<none>";
                 vertexCount = component != null && component.sharedMesh != null ? component.sharedMesh.vertexCount : 0;
             }
