@@ -12,24 +12,18 @@ internal static partial class Glass
     /// </summary>
     private static void ApplyIcon(ItemDefinition def, GlassVariant meta)
     {
-        var missingBundle = _bundle == null;
-
-        if (missingBundle)
+        if (_bundle == null)
         {
             return;
         }
 
-        Sprite icon;
-
         try
         {
-            icon = _bundle.LoadAsset<Sprite>(
+            var icon = _bundle.LoadAsset<Sprite>(
                 $"assets/glassak/icons/{meta.Shortname}.png"
             );
 
-            var hasIcon = icon != null;
-
-            if (hasIcon)
+            if (icon != null)
             {
                 def.iconSprite = icon;
             }
@@ -73,9 +67,8 @@ internal static partial class Glass
     private static void EnsureCraftable(ItemDefinition def, ItemDefinition parent)
     {
         var bp = def.GetComponent<ItemBlueprint>();
-        var missing = bp == null;
 
-        if (missing)
+        if (bp == null)
         {
             return;
         }
@@ -96,9 +89,7 @@ internal static partial class Glass
     {
         BaseViewModel vmInstance = vm == null ? null! : vm.field_Public_BaseViewModel_0;
 
-        var missingInstance = vmInstance == null;
-
-        if (missingInstance)
+        if (vmInstance == null)
         {
             return;
         }
@@ -118,14 +109,12 @@ internal static partial class Glass
             return;
         }
 
-        var assetsMissing = !EnsureRuntimeAssets();
-
-        if (assetsMissing)
+        if (!EnsureRuntimeAssets())
         {
             return;
         }
 
-        var appliesVm = ApplyViewModelInstance(
+        ApplyViewModelInstance(
             vm!.field_Public_BaseViewModel_0,
             held,
             meta
@@ -137,20 +126,14 @@ internal static partial class Glass
         BasePlayer player
     )
     {
-        ViewSwapState state;
-
-        var needsVm = vm == null;
-
-        if (needsVm)
+        if (vm == null)
         {
             return;
         }
 
         // Swaps are keyed by Unity instance ID, so only view models that already have a recorded
         // swap get refreshed.
-        var found = ViewSwaps.TryGetValue(vm.GetInstanceID(), out state!);
-
-        if (!found)
+        if (!ViewSwaps.TryGetValue(vm.GetInstanceID(), out var state))
         {
             return;
         }

@@ -23,9 +23,9 @@ internal static partial class Glass
             name = name.Substring(0, instanceIndex);
         }
 
-        if (RuntimeOpaqueSources.TryGetValue(name, out var source2))
+        if (RuntimeOpaqueSources.TryGetValue(name, out var opaqueSource))
         {
-            return source2;
+            return opaqueSource;
         }
 
         return null;

@@ -10,8 +10,7 @@ namespace JalleLin
             // The null test comes first so that a missing or destroyed material stops the chain
             // before its pass count or shader is read. A shader whose name contains
             // InternalErrorShader is rejected because it is Unity's error shader.
-            var result = (material != null && material.passCount > 0 && material.shader != null && !material.shader.name.Contains("InternalErrorShader", StringComparison.Ordinal));
-            return result;
+            return material != null && material.passCount > 0 && material.shader != null && !material.shader.name.Contains("InternalErrorShader", StringComparison.Ordinal);
         }
 
         private static void LoadFiveWayOriginalShaderTests()
@@ -56,16 +55,14 @@ namespace JalleLin
             // A null shader name becomes empty, so the comparison below simply fails instead of
             // throwing.
             var shaderName = material.shader.name ?? string.Empty;
-            var result = shaderName.Equals("Custom/Standard Glass Refraction Glass AR", StringComparison.OrdinalIgnoreCase)
+            return shaderName.Equals("Custom/Standard Glass Refraction Glass AR", StringComparison.OrdinalIgnoreCase)
                 && !shaderName.Contains("InternalErrorShader", StringComparison.Ordinal);
-            return result;
         }
 
         private static string DescribeOriginalMaterial(Material material)
         {
             // Output looks like "Glass/ShaderName/passes=1".
-            var result = ((material == null) ? "<missing>" : string.Concat(new string[5] { material.name, "/", ((material.shader != null) ? material.shader.name : "<missing>"), "/passes=", material.passCount.ToString() }));
-            return result;
+            return material == null ? "<missing>" : material.name + "/" + (material.shader != null ? material.shader.name : "<missing>") + "/passes=" + material.passCount;
         }
     }
 }

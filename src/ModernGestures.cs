@@ -68,7 +68,7 @@ internal static class ModernGestures
 	/// Assigns only when the controller differs, so passing the one already in use leaves the
 	/// animator and its playing state untouched.
 	/// </summary>
-	private static void Switch(Animator animator, RuntimeAnimatorController controller) { bool r = animator.runtimeAnimatorController != controller; if (r) animator.runtimeAnimatorController = controller; }
+	private static void Switch(Animator animator, RuntimeAnimatorController controller) { if (animator.runtimeAnimatorController != controller) animator.runtimeAnimatorController = controller; }
 	internal static void Ensure(GestureCollection collection)
 	{
 		if (collection == null || !Load() || !Collections.Add(collection.Pointer.ToInt64())) return;
