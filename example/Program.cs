@@ -12,23 +12,23 @@ Game.Start();
 new Plugin().Load();
 Frames(30);
 
-// Job 10, second half: the game caches a plague wearable that has only LOD0 and LOD2.
+// The game caches a plague wearable that has only LOD0 and LOD2.
 var wearable = new GameObject("assets/sr/clothes/plague/wearable.prefab").AddComponent<Wearable>();
 wearable.RenderersLod0 = new Renderer[] { new GameObject("LOD0").AddComponent<MeshRenderer>() };
 wearable.RenderersLod2 = new Renderer[] { new GameObject("LOD2").AddComponent<MeshRenderer>() };
 wearable.CacheComponents();
 Console.WriteLine($"Plague LODs after CacheComponents: {wearable.RenderersLod1[0].name}, {wearable.RenderersLod3[0].name}, {wearable.RenderersLod4[0].name}");
 
-// Job 2: the frames above ran the staged start; the planner prefab now carries the warmed rig.
+// The frames above ran the staged start; the planner prefab now carries the warmed rig.
 var planner = ItemManager.FindItemDefinition("building.planner").GetComponent<ItemModEntity>().entityPrefab.Get().GetComponent<Planner>();
 Console.WriteLine($"Planner view prefab: {planner.field_Private_ViewModel_0.viewModelPrefab.resourcePath}");
 
-// Job 3: the game looks up the injected glass AKs.
+// The game looks up the injected glass AKs.
 var forest = ItemManager.FindItemDefinition("rifle.glassak.forest");
 Console.WriteLine($"Glass AK items: {string.Join(", ", ItemManager.itemList.Where(i => i.shortname.StartsWith("rifle.glassak")).Select(i => i.shortname))}");
 Console.WriteLine($"{forest.shortname}: id {forest.itemid}, \"{forest.displayName}\", icon {forest.iconSprite.name}, skin {forest.skin}, craftable {forest.Blueprint.userCraftable}");
 
-// Jobs 5 to 7: a glass AK deployed in hands and holstered, dropped, and shown on a weapon rack.
+// A glass AK deployed in hands and holstered, dropped, and shown on a weapon rack.
 var desert = ItemManager.FindItemDefinition("rifle.glassak.desert");
 var held = Game.Spawn(desert.GetComponent<ItemModEntity>().entityPrefab.resourcePath, LocalPlayer.Entity.transform,
     go => go.GetComponent<HeldEntity>().item = new() { info = desert }).GetComponent<HeldEntity>();
@@ -46,30 +46,30 @@ var display = UnityEngine.Object.Instantiate(desert.worldModelPrefab.Get()).tran
 Game.Spawn("assets/prefabs/deployable/weapon racks/weaponrack_wide.prefab").GetComponent<WeaponRack>().SetupDisplayItem(display, desert, false, null, 0, 1);
 Console.WriteLine($"On a rack: {Glass(display)}");
 
-// Job 8: the glass colour presets in the plug-in's config.
+// The glass colour presets in the plug-in's config.
 var presets = File.ReadAllLines(Path.Combine(Paths.ConfigPath, "net.shock.items.melbetix.cfg"));
 Console.WriteLine($"Config presets: {string.Join(" ", presets.Where(l => l.StartsWith("[GlassAK.")))}");
 
-// Job 10: the plague suit is in the game's items; the game spawns its wearable.
+// The plague suit is in the game's items; the game spawns its wearable.
 var plague = ItemManager.FindItemDefinition("hazmatsuit.plague");
 var plagueWearable = Game.Spawn(plague.GetComponent<ItemModWearable>().entityPrefab.resourcePath).GetComponent<Wearable>();
 Console.WriteLine($"Plague suit: id {plague.itemid}, wearable LOD4 = {plagueWearable.RenderersLod4[0].name}");
 
-// Job 11: the game looks up a modern gesture and plays it on the local player's model, then stops it.
+// The game looks up a modern gesture and plays it on the local player's model, then stops it.
 var player = LocalPlayer.Entity;
 var gesture = player.gestureList.Method_Public_GestureConfig_UInt32_0(900u ^ 568u);
 player.playerModel.Gesture(player, gesture);
 Console.WriteLine($"Gestures: {player.gestureList.AllGestures.Length}; {gesture.gestureName} plays {player.playerModel.animator.playing.name}");
 player.playerModel.StopGesture();
 
-// Job 12: the game opens the gesture menu with every gesture, then steps to the next page.
+// The game opens the gesture menu with every gesture, then steps to the next page.
 var menu = player.GetComponentInChildren<PieMenu>(true);
 menu.options = player.gestureList.AllGestures.Select(g => new PieMenu.MenuOption { name = g.gestureName, sprite = g.icon }).ToArray();
 menu.FinishAndOpen();
 menu.DoNext();
 Console.WriteLine($"Gesture menu page {menu.transform.Find("Page").GetComponent<TMPro.TextMeshProUGUI>().text}: {string.Join(", ", menu.options.Select(o => o.name))}");
 
-// Job 4: the game deploys a jet glass AK with 7 rounds, fires a shot, then holsters it.
+// The game deploys a jet glass AK with 7 rounds, fires a shot, then holsters it.
 var jet = ItemManager.FindItemDefinition("rifle.glassak.jet");
 var ak = Game.Spawn(jet.GetComponent<ItemModEntity>().entityPrefab.resourcePath).GetComponent<BaseProjectile>();
 ak.item = new() { info = jet };
@@ -87,7 +87,7 @@ Console.WriteLine($"After a shot: bullet feed {Feed()}");
 ak.OnHolster();
 Console.WriteLine($"Holstered: {Drawn()}");
 
-// Job 9: the local player deploys a planner for two frames and holsters it; a planner is dropped.
+// The local player deploys a planner for two frames and holsters it; a planner is dropped.
 var deployed = Game.Spawn("assets/prefabs/tools/planner/planner.entity.prefab", LocalPlayer.Entity.transform).GetComponent<Planner>();
 deployed.OnDeploy();
 var planView = deployed.field_Private_ViewModel_0;

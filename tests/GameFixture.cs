@@ -20,7 +20,7 @@ public sealed class GameFixture
         // The hazmat suit comes later, so that the plague part is seen waiting while the rest runs.
         var hazmat = ItemManager.FindItemDefinition("hazmatsuit");
         ItemManager.itemList.Remove(hazmat);
-        // Job 8: a glass preset edited in the config before start, one value out of range.
+        // A glass preset edited in the config before start, one value out of range.
         Directory.CreateDirectory(Paths.ConfigPath);
         File.WriteAllText(Path.Combine(Paths.ConfigPath, "net.shock.items.melbetix.cfg"), "[GlassAK.rifle.glassak.pale]\nOpacityMultiplier = 0.25\nNormalStrength = 9\n");
         new Plugin().Load();
