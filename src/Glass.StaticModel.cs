@@ -12,7 +12,7 @@ internal static partial class Glass
     /// </summary>
     internal static void Held(HeldEntity held)
     {
-        if (held == null || _worldStaticPrefab == null || !TryGetVariant(held, out var v)) return;
+        if (held == null || _worldStaticPrefab == null || !TryGetVariant(held, out var variant)) return;
         var root = held.transform;
         var anchor = FindDeep(root, MarkerName);
         Material opaque = null;
@@ -22,7 +22,7 @@ internal static partial class Glass
             // captured before the mount so it comes from the original renderers.
             var native = FindNativeModelAnchor(root, null); if (native == null) return;
             opaque = FindOpaqueMaterial(native.GetComponentsInChildren<Renderer>(true));
-            anchor = MountStaticModel(root, _bundle?.LoadAsset<GameObject>("assets/glassak/model/w_ar_glass_rig.prefab") ?? _worldStaticPrefab, native, v.Mode != LimbMode.Off);
+            anchor = MountStaticModel(root, _bundle?.LoadAsset<GameObject>("assets/glassak/model/w_ar_glass_rig.prefab") ?? _worldStaticPrefab, native, variant.Mode != LimbMode.Off);
             if (anchor == null) return;
             // Reparented with identity transforms, so the mount itself sits exactly on the weapon
             // root.
@@ -33,9 +33,9 @@ internal static partial class Glass
         }
         Hands.Register(held, anchor.gameObject);
         // AlwaysAnimate keeps the rig posing when culled; the animator only runs in Advanced mode.
-        var a = anchor.GetComponentInChildren<Animator>(); if (a != null) { a.runtimeAnimatorController = _bundle?.LoadAsset<RuntimeAnimatorController>("assets/glassak/controller/glass_ak_worldmodel.controller"); a.cullingMode = AnimatorCullingMode.AlwaysAnimate; a.enabled = v.Mode == LimbMode.Advanced; }
+        var animator = anchor.GetComponentInChildren<Animator>(); if (animator != null) { animator.runtimeAnimatorController = _bundle?.LoadAsset<RuntimeAnimatorController>("assets/glassak/controller/glass_ak_worldmodel.controller"); animator.cullingMode = AnimatorCullingMode.AlwaysAnimate; animator.enabled = variant.Mode == LimbMode.Advanced; }
         // Shortnames missing from the map get a null world material.
-        ApplyStaticMaterials(anchor, WorldMaterials.TryGetValue(v.Shortname, out var m) ? m : null, null, opaque);
+        ApplyStaticMaterials(anchor, WorldMaterials.TryGetValue(variant.Shortname, out var material) ? material : null, null, opaque);
     }
 
     private static Transform FindDeep(Transform root, string name)
@@ -80,7 +80,7 @@ internal static partial class Glass
 
     internal static void ApplyDropped(DroppedItem dropped, ObjectPublicUI1SiBoIt1StBaItSiUnique item)
     {
-        if (dropped == null || item?.info == null || _worldStaticPrefab == null || !ByItemId.TryGetValue(item.info.itemid, out var v)) return;
+        if (dropped == null || item?.info == null || _worldStaticPrefab == null || !ByItemId.TryGetValue(item.info.itemid, out var variant)) return;
         if (!DroppedItems.TryGetValue(dropped.GetInstanceID(), out var state)) DroppedItems[dropped.GetInstanceID()] = state = new DroppedItemState(dropped, item);
         if (state.Mounted != null) return;
         var root = dropped.transform;
@@ -91,7 +91,7 @@ internal static partial class Glass
         var model = MountStaticModel(root, _worldStaticPrefab, native, true);
         DropShape.Fit(model, root, target);
         AlignDroppedBottom(root, model);
-        ApplyStaticMaterials(model, WorldMaterials.TryGetValue(v.Shortname, out var m) ? m : null, null, opaque);
+        ApplyStaticMaterials(model, WorldMaterials.TryGetValue(variant.Shortname, out var material) ? material : null, null, opaque);
         state.Mounted = model;
     }
 }
