@@ -36,14 +36,14 @@ namespace JalleLin {
             if (materials == null) {
                 return "<none>";
             }
-            string[] array = new string[materials.Length];
+            string[] descriptions = new string[materials.Length];
             for (int i = 0; i < materials.Length; i++) {
                 var mat = materials[i];
                 // Null slots stay in place as "<null>" so positions match the renderer's material
                 // indices.
-                array[i] = mat != null ? $"{mat.name}/" + (mat.shader != null ? mat.shader.name : "<none>") : "<null>";
+                descriptions[i] = mat != null ? $"{mat.name}/" + (mat.shader != null ? mat.shader.name : "<none>") : "<null>";
             }
-            return string.Join(",", array);
+            return string.Join(",", descriptions);
         }
     }
 }

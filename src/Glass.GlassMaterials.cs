@@ -24,20 +24,20 @@ namespace JalleLin
             Color result = new Color(0.82f, 0.82f, 0.78f, 1f);
             // Suffix is lowercased so matching ignores case, for example "_Blue" and "_BLUE" both
             // take the blue branch. Any suffix not listed keeps the neutral tint set above.
-            string text = variant.Suffix.ToLowerInvariant();
-            if (text == "_blue")
+            string suffix = variant.Suffix.ToLowerInvariant();
+            if (suffix == "_blue")
             {
                 result = new Color(0.06f, 0.34f, 0.92f, 1f);
             }
-            else if (text == "_green")
+            else if (suffix == "_green")
             {
                 result = new Color(0.08f, 0.72f, 0.3f, 1f);
             }
-            else if (text == "_pink")
+            else if (suffix == "_pink")
             {
                 result = new Color(0.72f, 0.08f, 0.58f, 1f);
             }
-            else if (text == "_red")
+            else if (suffix == "_red")
             {
                 result = new Color(0.78f, 0.05f, 0.035f, 1f);
             }

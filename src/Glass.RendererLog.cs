@@ -38,9 +38,9 @@ internal static partial class Glass
             {
                 // Non-skinned renderers take their mesh from a MeshFilter on the same object; bone
                 // count and root bone stay at their defaults.
-                MeshFilter component = renderer.GetComponent<MeshFilter>();
-                meshName = component != null && component.sharedMesh != null ? component.sharedMesh.name : "<none>";
-                vertexCount = component != null && component.sharedMesh != null ? component.sharedMesh.vertexCount : 0;
+                MeshFilter filter = renderer.GetComponent<MeshFilter>();
+                meshName = filter != null && filter.sharedMesh != null ? filter.sharedMesh.name : "<none>";
+                vertexCount = filter != null && filter.sharedMesh != null ? filter.sharedMesh.vertexCount : 0;
             }
         }
         catch

@@ -11,20 +11,20 @@ internal static partial class Glass
     /// </summary>
     private static Material[] PrepareViewMaterials(Material[] sourceMaterials, Material glass, Material opaqueTemplate)
     {
-        Material[] array;
+        Material[] prepared;
         if (sourceMaterials == null)
         {
-            array = Array.Empty<Material>();
+            prepared = Array.Empty<Material>();
         }
         else
         {
-            array = new Material[sourceMaterials.Length];
+            prepared = new Material[sourceMaterials.Length];
             for (int i = 0; i < sourceMaterials.Length; i++)
             {
-                array[i] = SelectViewMaterial(sourceMaterials[i], glass, opaqueTemplate);
+                prepared[i] = SelectViewMaterial(sourceMaterials[i], glass, opaqueTemplate);
             }
         }
-        return array;
+        return prepared;
     }
 
     private static Material SelectViewMaterial(Material source, Material glass, Material opaqueTemplate)
