@@ -13,14 +13,12 @@ internal static partial class Glass
     {
         if (portedTemplate != null) return portedTemplate;
 
-        GameObject parent;
-
         var prefab = ItemManager.FindItemDefinition(ParentShortname)
             ?.GetComponent<ItemModEntity>()
             ?.entityPrefab;
         // Any missing link (definition, ItemModEntity or prefab) leaves parent null, falling
         // through to the shader path.
-        parent = prefab == null ? null : Native.Get(prefab);
+        var parent = prefab == null ? null : Native.Get(prefab);
 
         if (parent != null)
         {

@@ -21,8 +21,7 @@ namespace JalleLin {
 			if (!ByItemId.TryGetValue(itemDef.itemid, out GlassVariant variant)) {
 				return;
 			}
-			bool usePreview = !setSkin;
-			usePreview |= slot == null;
+			bool usePreview = !setSkin || slot == null;
 			Material previewMaterial = usePreview ? GetRackPreviewMaterial(displayItem) : null;
 			Transform marker = FindDeep(displayItem, MarkerName);
 			Transform anchor = FindNativeModelAnchor(displayItem, marker);

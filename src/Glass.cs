@@ -135,8 +135,7 @@ internal static partial class Glass
         // Throws instead of returning so that start-up stops with an error rather than continuing
         // with no model data.
         if (packedTextAsset == null) throw new InvalidDataException("SR glass assets missing");
-        byte[] packed = packedTextAsset.bytes;
-        CompleteInitialization(host, null, packed);
+        CompleteInitialization(host, null, packedTextAsset.bytes);
     }
 
     /// <summary>

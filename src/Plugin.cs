@@ -32,8 +32,8 @@ public sealed class Plugin : BasePlugin
 
   internal static void Failure(string stage, Exception ex)
   {
-    Instance.Log.LogError(stage + ": " + (ex == null ? null : ex.ToString()));
-    Note(stage + ": " + (ex == null ? null : ex.ToString()));
+    Instance.Log.LogError(stage + ": " + ex?.ToString());
+    Note(stage + ": " + ex?.ToString());
   }
 
   public override void Load()
