@@ -1,5 +1,3 @@
-using System.Linq;
-using UnityEngine;
 
 namespace JalleLin
 {

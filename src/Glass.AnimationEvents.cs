@@ -1,8 +1,4 @@
-using BepInEx.Logging;
-using HarmonyLib;
-using System.Runtime.CompilerServices;
 using UnityEngine;
-using static UnityEngine.Animator;
 
 namespace JalleLin
 {

@@ -1,13 +1,7 @@
-using BepInEx.Unity.IL2CPP;
-using HarmonyLib;
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
-using Mathf = UnityEngine.Mathf;
-using Scene = UnityEngine.SceneManagement.Scene;
-using SceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace JalleLin;
 

@@ -1,13 +1,5 @@
-using BepInEx;
-using HarmonyLib;
 using System;
-using System.Collections.Generic;
 using UnityEngine;
-using TMPro;
-using UnityEngine.SceneManagement;
-using Console = System.Console;
-using Input = UnityEngine.Input;
-using Object = UnityEngine.Object;
 
 namespace JalleLin
 {
