@@ -29,9 +29,7 @@ internal static partial class Glass
             {
                 meshName = skinnedMeshRenderer.sharedMesh != null ? skinnedMeshRenderer.sharedMesh.name : "<none>";
                 vertexCount = skinnedMeshRenderer.sharedMesh != null ? skinnedMeshRenderer.sharedMesh.vertexCount : 0;
-                // The object cast forces a plain reference null check on the bones array instead
-                // of Unity's overloaded equality.
-                boneCount = (object)skinnedMeshRenderer.bones != null ? skinnedMeshRenderer.bones.Length : 0;
+                boneCount = skinnedMeshRenderer.bones != null ? skinnedMeshRenderer.bones.Length : 0;
                 rootBoneName = skinnedMeshRenderer.rootBone != null ? skinnedMeshRenderer.rootBone.name : "<none>";
             }
             else
